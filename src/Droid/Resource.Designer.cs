@@ -1,0 +1,37 @@
+#pragma warning disable 1591
+
+[assembly: global::Android.Runtime.ResourceDesignerAttribute("WelteRix.Droid.Resource", IsApplication = true)]
+
+namespace WelteRix.Droid
+{
+	
+	/// <summary>
+	/// Resource class
+	/// </summary>
+	[global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.2.1.111")]
+	public partial class Resource
+	{
+		static Resource()
+		{
+			global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+		}
+
+		private Resource()
+		{
+		}
+		
+		public partial class Style
+		{
+			
+			static Style()
+			{
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+            private Style()
+			{
+			}
+		}
+	}
+}
+#pragma warning restore 1591

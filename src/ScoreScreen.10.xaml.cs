@@ -1,0 +1,41 @@
+using SkiaSharp;
+using Color = Xamarin.Forms.Color;
+using Keyboard = Xamarin.Forms.Keyboard;
+using ForteInterpreter.FortissimoLogic.ForteAlgorithms.Enums;
+using WelteRix.net.sourceforge.lame;
+using WelteRix.net.sourceforge.sox;
+using WelteRix.Sheet_Music;
+using WelteRix.Sheet_Rendering;
+using WelteRix.SoundOutput;
+using Xamarin.Forms;
+using WelteRix.environmentModels;
+using Xamarin.Forms.Xaml;
+using Newtonsoft.Json;
+using PdfToSvg;
+using SkiaSharp.Views.Forms;
+using ForteInterpreter.FortissimoLogic;
+using ForteInterpreter.FortissimoLogic.ForteAlgorithms.Exceptions;
+using SkiaSharp.Views.Android;
+using static WelteRix.EncodeActivity;
+using static WelteRix.GeneralTools.MobileFunctions;
+using SKEncodedImageFormat = SkiaSharp.SKEncodedImageFormat;
+using View = Xamarin.Forms.View;
+
+namespace WelteRix
+{
+    public partial class ScoreScreen : ContentPage, ScoreUI
+    {
+        /// <summary>
+        /// Stored preference key names; changing one orphans values already saved under the old
+        /// name. These fields are public static and not readonly, so any code can reassign them at
+        /// runtime.
+        /// </summary>
+        public static string OUTPUT_MODE_KEY = "outputMode";
+        public static string ZOOM_KEY = "zoom_key_inst";
+        public static string CHORD_KEY = "chord_key";
+        /// <summary>
+        /// Fixed channel index the editor opens by default, not derived from the instrument list.
+        /// </summary>
+        public static int EDITOR_INDEX = 2;
+    }
+}

@@ -1,0 +1,31 @@
+namespace WelteRix.midi
+{
+    /// <summary>
+    /// Pairs a delta time with raw event bytes.
+    /// </summary>
+    public class MIDIPackage
+    {
+        private long deltaTime;
+        private byte[] data;
+        
+        public long getDeltaTime()
+        {
+            return deltaTime;
+        }
+
+        public void setDeltaTime(long deltaTime)
+        {
+            this.deltaTime = deltaTime;
+        }
+        
+        public byte[] getData()
+        {
+            return data;
+        }
+        
+        public void setData(byte[] data)
+        {
+            this.data = data;
+        }
+    }
+}
