@@ -149,7 +149,7 @@ namespace WelteRix.forteSynth
                     break;
                 }
 
-                if (mIDIEvent.getMidiEvent() == MIDIConstants.NOTE_OFF || (mIDIEvent.getMidiEvent() == MIDIConstants.NOTE_ON && mIDIEvent.getParameter2() == 0))
+                if (mIDIEvent.getMidiEvent() == MIDIConstants.ChannelEventNoteOff || (mIDIEvent.getMidiEvent() == MIDIConstants.ChannelEventNoteOn && mIDIEvent.getParameter2() == 0))
                 {
                     for (int j = 0; j < sounfontManager.MidiChannels.Count; j++)
                     {
@@ -168,7 +168,7 @@ namespace WelteRix.forteSynth
                 else
                 {
 
-                    if (mIDIEvent.getMidiEvent() == MIDIConstants.NOTE_ON)
+                    if (mIDIEvent.getMidiEvent() == MIDIConstants.ChannelEventNoteOn)
                     {
                         foreach (MidiChannelSynth channel in sounfontManager.MidiChannels)
                         {
@@ -182,9 +182,9 @@ namespace WelteRix.forteSynth
                             }
                         }
                     }
-                    else if (mIDIEvent.getMidiEvent() == MIDIConstants.CHANNEL_CONTROLLER)
+                    else if (mIDIEvent.getMidiEvent() == MIDIConstants.ChannelEventController)
                     {
-                        if (mIDIEvent.getParameter1() == MIDIChannelEventController.CONTROLLER_MAIN || mIDIEvent.getParameter1() == MIDIChannelEventController.CONTROLLER_MAIN + 32)
+                        if (mIDIEvent.getParameter1() == MIDIConstants.MSBChangeVolume || mIDIEvent.getParameter1() == MIDIConstants.MSBChangeVolume + 32)
                         {
                             for (int j = 0; j < sounfontManager.MidiChannels.Count; j++)
                             {
@@ -195,7 +195,7 @@ namespace WelteRix.forteSynth
                                 }
                             }
                         }
-                        if (mIDIEvent.getParameter1() == MIDIChannelEventController.CONTROLLER_EXPRESSION || mIDIEvent.getParameter1() == MIDIChannelEventController.CONTROLLER_EXPRESSION + 32)
+                        if (mIDIEvent.getParameter1() == MIDIConstants.MSBExpressionController || mIDIEvent.getParameter1() == MIDIConstants.MSBExpressionController + 32)
                         {
                             for (int j = 0; j < sounfontManager.MidiChannels.Count; j++)
                             {

@@ -186,6 +186,8 @@ namespace WelteRix.midi
   public const byte Pp = 23;
   public const byte Ppp = 15;
   public const byte Pppp = 10;
+
+  public const byte VALUE_BYTE_MAX = 127;
   
   /// <summary>
   /// A C# byte is unsigned (0-255), so the negative branch never runs and the value passes through

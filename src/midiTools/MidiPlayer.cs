@@ -4,7 +4,7 @@ using WelteRix.environmentModels;
 using WelteRix.forteSynth;
 using WelteRix.midi;
 using WelteRix.sf2.soundfontFormat.samples;
-using static WelteRix.midiTools.MidiEventsNames;
+using static WelteRix.midi.MIDIConstants;
 
 namespace WelteRix.midiTools
 {
@@ -132,7 +132,7 @@ namespace WelteRix.midiTools
                                 if (MIDIConstants.isMetaEvent((byte)midiTrack.getEvent()[j].getEvent()))
                                 {
                                     MIDIEventMeta midiEventMeta = (MIDIEventMeta)midiTrack.getEvent()[j];
-                                    if (midiEventMeta.getType() == TEMPO)
+                                    if (midiEventMeta.getType() == MetaEventSetTempo)
                                     {
                                         bpm = midiUtilities.getBPMFromMidiTempo(midiEventMeta.getData());
                                     }
@@ -149,7 +149,7 @@ namespace WelteRix.midiTools
                         // A silent note-off acts only as a carrier for the delay. For example,
                         // with 1920 ticks of silence at 120 bpm and 480 TQN, every track starts
                         // 2000 ms later.
-                        MIDIEvent midiEvent1 = new MIDIEventChannel(NOTE_OFF, 0, 0, 0);
+                        MIDIEvent midiEvent1 = new MIDIEventChannel(ChannelEventNoteOff, 0, 0, 0);
                         midiEvent1.setDeltaTime(amountSilence);
                         midiTrack.getEvent().Insert(pos, midiEvent1);
                     }
@@ -512,7 +512,7 @@ namespace WelteRix.midiTools
                         if (MIDIConstants.isMetaEvent((byte)midiEvent.getEvent()))
                         {
                             MIDIEventMeta metaEvent = (MIDIEventMeta)midiEvent;
-                            if (metaEvent.getType() == TEMPO)
+                            if (metaEvent.getType() == MetaEventSetTempo)
                             {
                                 lastTempo = midiEvent;
                             }
@@ -555,8 +555,8 @@ namespace WelteRix.midiTools
             if (MIDIConstants.isChannelEvent((byte)midiEvent.getEvent()))
             {
                 MIDIEventChannel channelEvent = (MIDIEventChannel)midiEvent;
-                if (channelEvent.getMidiEvent() == MidiEventsNames.PROGRAM_CHANGE) return true;
-                if (channelEvent.getMidiEvent() == MidiEventsNames.CONTROL_CHANGE) //the cc ones
+                if (channelEvent.getMidiEvent() == ChannelEventProgramChange) return true;
+                if (channelEvent.getMidiEvent() == ChannelEventController) //the cc ones
                 {
                     if (channelEvent.getParameter1() == 7
                             || // volume

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using WelteRix.midi;
-using static WelteRix.midiTools.MidiEventsNames;
+using static WelteRix.midi.MIDIConstants;
 
 namespace WelteRix.midiTools
 {
@@ -39,7 +39,7 @@ namespace WelteRix.midiTools
                     if (MIDIConstants.isMetaEvent((byte)midiEvent.getEvent()))
                     {
                         MIDIEventMeta metaEvent = (MIDIEventMeta)midiEvent;
-                        if (metaEvent.getType() == TEMPO)
+                        if (metaEvent.getType() == MetaEventSetTempo)
                         {
 
                             MIDIEventMeta clonedEvent = (MIDIEventMeta)metaEvent.clone();
@@ -75,7 +75,7 @@ namespace WelteRix.midiTools
                 {
 
                     MIDIEventMeta metaEvent = (MIDIEventMeta)parpadeo;
-                    if (metaEvent.getType() == TEMPO)
+                    if (metaEvent.getType() == MetaEventSetTempo)
                     {
                         durEnviar += midUtilities.convertDeltaTimeToMiliSeconds(durTimeAccMil, timeDivisions, tempo);
                         durTimeAccMil = 0;
@@ -97,7 +97,7 @@ namespace WelteRix.midiTools
             bytes[2] = channelEvent.getParameter1().Value;
             bytes[3] = 0;
             // Program change and channel pressure carry one data byte, so the fourth byte stays 0.
-            if (channelEvent.getMidiEvent() != PROGRAM_CHANGE && channelEvent.getMidiEvent() != CHANNEL_PRESSURE)
+            if (channelEvent.getMidiEvent() != ChannelEventProgramChange && channelEvent.getMidiEvent() != ChannelEventChannelAftertouch)
             {
                 bytes[3] = channelEvent.getParameter2().Value;
             }
@@ -125,13 +125,13 @@ namespace WelteRix.midiTools
             midiRecordFile.getTrack().Add(firstTrack);
             MIDIEventMeta metaTempo = new MIDIEventMeta();
             metaTempo.setDeltaTime(0);
-            metaTempo.setType(TEMPO);
+            metaTempo.setType(MetaEventSetTempo);
             metaTempo.setData(midUtilities.getMidiTempoFromBPM(tempo));
             firstTrack.getEvent().Add(metaTempo);
 
             MIDIEventMeta metaName = new MIDIEventMeta();
             metaName.setDeltaTime(0);
-            metaName.setType(TRACK_NAME);
+            metaName.setType(MetaEventTrackName);
             metaName.setData("New USB Recording");
             firstTrack.getEvent().Add(metaName);
 
@@ -143,7 +143,7 @@ namespace WelteRix.midiTools
 
             MIDIEventMeta label = new MIDIEventMeta();
             label.setDeltaTime(0);
-            label.setType(TRACK_NAME);
+            label.setType(MetaEventTrackName);
             label.setData("USB Recording");
             updatesTrack.getEvent().Add(label);
 
@@ -162,7 +162,7 @@ namespace WelteRix.midiTools
             byte[] bytes = paquete.getData();
             channelEvent.setEvent(bytes[1]);
             channelEvent.setParameter1(bytes[2]);
-            if (channelEvent.getMidiEvent() != PROGRAM_CHANGE && channelEvent.getMidiEvent() != CHANNEL_PRESSURE)
+            if (channelEvent.getMidiEvent() != ChannelEventProgramChange && channelEvent.getMidiEvent() != ChannelEventChannelAftertouch)
             {
                 channelEvent.setParameter2(bytes[3]);
             }
@@ -202,7 +202,7 @@ namespace WelteRix.midiTools
             List<MIDIPackage> packages = new List<MIDIPackage>();
             for (int i = 0; i < 16; i++)
             {
-                MIDIEventChannel channelEvent = new MIDIEventChannel((Byte)(CONTROL_CHANGE), (byte)i, (byte)123, (byte)0);
+                MIDIEventChannel channelEvent = new MIDIEventChannel((Byte)(ChannelEventController), (byte)i, (byte)123, (byte)0);
                 MIDIPackage package = convertMidiEventToMidiPackage(channelEvent);
                 package.setDeltaTime(0);
                 packages.Add(package);

@@ -123,7 +123,7 @@ namespace WelteRix.midiTools
                         index = isPlaying.Count - 1;
                     }
 
-                    if (channelEvent.getMidiEvent() == MIDIConstants.NOTE_ON)
+                    if (channelEvent.getMidiEvent() == MIDIConstants.ChannelEventNoteOn)
                     {
                         isPlaying[index] = true;
                     }
@@ -181,7 +181,7 @@ namespace WelteRix.midiTools
                     if (MIDIConstants.isChannelEvent((byte)mIDIEvent.getEvent()))
                     {
                         MIDIEventChannel channelEvent = (MIDIEventChannel)mIDIEvent;
-                        if (channelEvent.getMidiEvent() == MIDIConstants.NOTE_ON)
+                        if (channelEvent.getMidiEvent() == MIDIConstants.ChannelEventNoteOn)
                         {
                             channel = channelEvent.getMidiChannel();
 
@@ -300,7 +300,7 @@ namespace WelteRix.midiTools
                     MIDIEventChannel channelEvent = (MIDIEventChannel)mIDIEvent;
 
                     int param = (int)(channelEvent.getParameter1());
-                    if (channelEvent.getMidiEvent() == MIDIConstants.NOTE_ON)
+                    if (channelEvent.getMidiEvent() == MIDIConstants.ChannelEventNoteOn)
                     {
                         if (startNote.getParameter1() == param)
                         {
@@ -315,13 +315,13 @@ namespace WelteRix.midiTools
                                 // A second NOTE_ON with a nonzero velocity is the next note, not
                                 // this one's release, so a separate NOTE_OFF at full value is made
                                 // instead of reusing that event.
-                                note.MIDIEventNoteOff = new MIDIEventChannel((byte)MIDIConstants.NOTE_OFF, (byte)startNote.getMidiChannel(), (byte)(int)startNote.getParameter1(), (byte)MIDIConstants.VALUE_BYTE_MAX);
+                                note.MIDIEventNoteOff = new MIDIEventChannel((byte)MIDIConstants.ChannelEventNoteOff, (byte)startNote.getMidiChannel(), (byte)(int)startNote.getParameter1(), (byte)MIDIConstants.VALUE_BYTE_MAX);
                                 note.MIDIEventNoteOff.setDeltaTime(0);
                             }
                             break;
                         }
                     }
-                    else if (channelEvent.getMidiEvent() == MIDIConstants.NOTE_OFF)
+                    else if (channelEvent.getMidiEvent() == MIDIConstants.ChannelEventNoteOff)
                     {
                         if (startNote.getParameter1() == param)
                         {
@@ -362,7 +362,7 @@ namespace WelteRix.midiTools
                 {
                     MIDIEventChannel channelEvent = (MIDIEventChannel)evt;
 
-                    if (channelEvent.getMidiEvent() == MIDIConstants.PROGRAM_CHANGE)
+                    if (channelEvent.getMidiEvent() == MIDIConstants.ChannelEventProgramChange)
                     {
                         events.RemoveAt(i);
                         events.Insert(lastChannel, evt);
@@ -495,9 +495,9 @@ namespace WelteRix.midiTools
         {
             MIDIEventChannel bankSelect = new MIDIEventChannel();
             bankSelect.setDeltaTime(0);
-            bankSelect.setEvent(MIDIConstants.CHANNEL_CONTROLLER);
+            bankSelect.setEvent(MIDIConstants.ChannelEventController);
             bankSelect.setMidiChannel((byte)channel);
-            bankSelect.setParameter1(MIDIChannelEventController.CONTROLLER_BANK_SELECT);
+            bankSelect.setParameter1(MIDIConstants.MSBBankSelect);
             bankSelect.setParameter2((byte)bank);
             return bankSelect;
         }
@@ -506,9 +506,9 @@ namespace WelteRix.midiTools
         {
             MIDIEventChannel panEvent = new MIDIEventChannel();
             panEvent.setDeltaTime(0);
-            panEvent.setEvent(MIDIConstants.CHANNEL_CONTROLLER);
+            panEvent.setEvent(MIDIConstants.ChannelEventController);
             panEvent.setMidiChannel((byte)channel);
-            panEvent.setParameter1(MIDIChannelEventController.CONTROLLER_PAN);
+            panEvent.setParameter1(MIDIConstants.MSBPan);
             panEvent.setParameter2((byte)pan);
             return panEvent;
         }
@@ -517,9 +517,9 @@ namespace WelteRix.midiTools
         {
             MIDIEventChannel volumeEvent = new MIDIEventChannel();
             volumeEvent.setDeltaTime(0);
-            volumeEvent.setEvent(MIDIConstants.CHANNEL_CONTROLLER);
+            volumeEvent.setEvent(MIDIConstants.ChannelEventController);
             volumeEvent.setMidiChannel((byte)channel);
-            volumeEvent.setParameter1(MIDIChannelEventController.CONTROLLER_MAIN);
+            volumeEvent.setParameter1(MIDIConstants.MSBChangeVolume);
             volumeEvent.setParameter2((byte)volume);
             return volumeEvent;
         }
@@ -527,7 +527,7 @@ namespace WelteRix.midiTools
         {
             MIDIEventMeta trackName = new MIDIEventMeta();
             trackName.setDeltaTime(0);
-            trackName.setType(MIDIMetaEventGenerator.META_TRACK_NAME);
+            trackName.setType(MIDIConstants.MetaEventTrackName);
             trackName.setData(name);
             return trackName;
         }
@@ -535,7 +535,7 @@ namespace WelteRix.midiTools
         {
             MIDIEventMeta copyright = new MIDIEventMeta();
             copyright.setDeltaTime(0);
-            copyright.setType(MIDIMetaEventGenerator.META_COPYRIGHT);
+            copyright.setType(MIDIConstants.MetaEventCopyrightNotice);
             copyright.setData(name);
             return copyright;
         }
@@ -543,7 +543,7 @@ namespace WelteRix.midiTools
         {
             MIDIEventMeta lyricEvent = new MIDIEventMeta();
             lyricEvent.setDeltaTime(0);
-            lyricEvent.setType(MIDIMetaEventGenerator.META_LYRIC);
+            lyricEvent.setType(MIDIConstants.MetaEventLyrics);
             lyricEvent.setData(lyrics);
             return lyricEvent;
         }
