@@ -32,6 +32,25 @@ namespace WelteRix.Droid
 			{
 			}
 		}
+		
+		public partial class Layout
+		{
+			
+			// aapt resource value: 0x7F0C0000
+			public const int Tabbar = 2131492864;
+			
+			// aapt resource value: 0x7F0C0001
+			public const int Toolbar = 2131492865;
+			
+			static Layout()
+			{
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Layout()
+			{
+			}
+		}
 	}
 }
 #pragma warning restore 1591

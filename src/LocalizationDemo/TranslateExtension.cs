@@ -85,6 +85,7 @@ namespace LocalizationDemo
             ["Mute"] = "Mute",
             ["Name"] = "Name",
             ["Next"] = "Next",
+            ["NewScore"] = "New score",
             ["No"] = "No",
             ["NoSelectionFound"] = "No selection found",
             ["NoSoundfontsFound"] = "No soundfonts found",

@@ -1,7 +1,6 @@
 using System;
 using Xamarin.Forms;
 using LocalizationDemo;
-using Plugin.InAppBilling;
 
 
 namespace WelteRix.xamarinFormsCustomComponents

@@ -1,0 +1,11 @@
+// Stand-in for Android.Content.Context and Intent (Mono.Android).
+namespace Android.Content
+{
+    public partial class Context
+    {
+    }
+
+    public partial class Intent
+    {
+    }
+}
