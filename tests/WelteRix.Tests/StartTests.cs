@@ -12,7 +12,7 @@ namespace WelteRix.Tests
         /// <summary>
         /// Starts the app as Android does, with a data folder of its own.
         /// </summary>
-        public static void start()
+        internal static void start()
         {
             string home = Path.Combine(Path.GetTempPath(), "welterix-test-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("WELTERIX_HOME", home);
