@@ -70,11 +70,7 @@ namespace Android.Media
         {
             lock (fileLock)
             {
-                string folder = Environment.GetEnvironmentVariable("WELTERIX_HOME");
-                if (string.IsNullOrEmpty(folder))
-                {
-                    folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".welterix");
-                }
+                string folder = Host.Phone.DataFolder;
                 Directory.CreateDirectory(folder);
                 using (FileStream file = new FileStream(Path.Combine(folder, "speaker.wav"), FileMode.OpenOrCreate, FileAccess.ReadWrite))
                 {
