@@ -3656,11 +3656,11 @@ namespace WelteRix.musicxmlUtilities
                         scorepartwisePartMeasure.NewPage = false;
                     }
                     scorepartwisePartMeasure.Y = (float)yMeasure;
-                    scorepartwisePartMeasure.Ystaffs = new List<double>();
+                    scorepartwisePartMeasure.Ystaffs = new List<float>();
                     double measureAcumSep = 0;
                     for (int k = 0; k < showableParts[i].staffs; k++)
                     {
-                        scorepartwisePartMeasure.Ystaffs.Add(measureAcumSep);
+                        scorepartwisePartMeasure.Ystaffs.Add((float)measureAcumSep);
                         if (showableParts[i].IsTAB[k])
                         {
                             measureAcumSep += yMeasuresDesp[i][k] + (showableParts[i].StaffLinesCount[k] - 1) * SEPARATION_LINES_IN_TAB;
@@ -5535,7 +5535,7 @@ namespace WelteRix.musicxmlUtilities
                                 glissando glissando = (glissando)obj;
                                 glissando.defaultx = (decimal)((double)note.defaultx + NEGRA_WIDTH);
                                 glissando.defaulty = (decimal)((double)note.defaulty + 5);
-                                glissando.xMeasure = xMeasure;
+                                glissando.xMeasure = (float)xMeasure;
                                 glissando.yMeasure = yMeasure;
                                 glissando.xLineStart = xMeasureStart;
                                 if (lineWidth > 0)

@@ -1,5 +1,4 @@
 using System;
-using WelteRix.musicxmlClasses;
 
 namespace WelteRix.viewers{public class MusicFontCharacterFinder
 {

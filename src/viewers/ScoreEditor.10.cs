@@ -1,11 +1,8 @@
 using System;
-using WelteRix.dialogs;
-using WelteRix.fileManager;
 using WelteRix.midi;
 using WelteRix.midiTools;
 using WelteRix.musicxml;
 using WelteRix.musicxmlUtilities;
-using WelteRix.states;
 using WelteRix.utilities;
 using System.Collections.Generic;
 
@@ -1136,7 +1133,7 @@ namespace WelteRix.viewers
                                         // A right barline or a direction on the next item, met
                                         // exactly at the bar end, keeps this measure open so that
                                         // item stays in it.
-                                        if (barline.location == barlinelocation.right)
+                                        if (barline.location == rightleftmiddle.right)
                                         {
                                             hasLineBreakLeft = true;
 

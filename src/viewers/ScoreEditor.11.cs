@@ -407,8 +407,8 @@ namespace WelteRix.viewers
 
             // Rebuilds the flat item list with rests, backups and forwards from the voice lists
             // and stores it through the undo cache.
-            List<object> curMusicData = getMusicData(curMeasureItemsDividedByVoices);
-            curMeasure.Edit("Items", curMusicData.ToArray(), undoRedoActionsCache);
+            List<object> measureMusicData = getMusicData(curMeasureItemsDividedByVoices);
+            curMeasure.Edit("Items", measureMusicData.ToArray(), undoRedoActionsCache);
 
             List<object> nextMusicData = getMusicData(measureItemsDividedByVoicesForNextMeasure);
 

@@ -3,14 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 
 using WelteRix.musicxml;
-using WelteRix.fragments;
-using WelteRix.curves;
 using WelteRix.utilities;
 
 using SkiaSharp;
 
 using WelteRix.musicxmlUtilities;
-using WelteRix.musicxmlClasses;
 using WelteRix.viewers;
 using WelteRix.midiTools;
 

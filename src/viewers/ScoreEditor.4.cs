@@ -1,8 +1,6 @@
-using WelteRix.dialogs;
 using WelteRix.musicxml;
 using WelteRix.musicxmlUtilities;
 using WelteRix.viewers;
-using WelteRix.extensions;
 using WelteRix.utilities;
 using System;
 using System.Collections.Generic;

@@ -74,7 +74,7 @@ namespace WelteRix.viewers {
 			if (difference > 0 && voice >= 1 && staffN >= 1) {
 				var note = dataWriter.createNoteRest(voice);
 				note.staff = staffN + "";
-				dataWriter.setDuration(note, difference);
+				dataWriter.setDuration(note, difference, null);
 				itemsList.Insert(0, note);
 			}
 
@@ -994,7 +994,7 @@ namespace WelteRix.viewers {
 				var note2 = dataWriter.createNoteRest(1);
 				note2.staff = staffN + "";
 				note2.voice = voice + "";
-				dataWriter.setDuration(note2, newDuration);
+				dataWriter.setDuration(note2, newDuration, null);
 				itemsFromMeasureStart.Add(note2);
 				durationStaff1 -= newDuration;
 			}
@@ -1051,7 +1051,7 @@ namespace WelteRix.viewers {
 						while (difference1 > 0) {
 							decimal newDuration = (decimal)dataWriter.getRoundedDurationWithDots((double)difference1, 480, 4, 1);
 							nextNote = dataWriter.createNoteRest(1);
-							dataWriter.setDuration(nextNote, newDuration);
+							dataWriter.setDuration(nextNote, newDuration, null);
 							items.Add(nextNote);
 							difference1 -= newDuration;
 						}

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using WelteRix.dao;
 using WelteRix.midiTools;
 using WelteRix.musicxmlUtilities;
 using WelteRix.plaform;
@@ -213,7 +212,7 @@ namespace WelteRix.viewers
                         {
                             // Centres the cursor in the view. For example, cursor x 500, zoom 2
                             // and view width 1080 give 1000 - 540 = 460.
-                            decimal tmpScrollX = tmpXCursor * (decimal)changeZoomLevelTo - drawPerformer.getWidthView() / new decimal(2.0);
+                            decimal tmpScrollX = tmpXCursor * (decimal)changeZoomLevelTo - (decimal)drawPerformer.getWidthView() / new decimal(2.0);
                             scrollX = (int)tmpScrollX;
                         }
                         decimal tmpYCursor = getCursorY();
