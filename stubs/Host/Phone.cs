@@ -16,7 +16,7 @@ using Xamarin.Forms.Internals;
 
 namespace Host
 {
-    public static class Phone
+    public static partial class Phone
     {
         public const int ScreenWidth = 1280;
         public const int ScreenHeight = 800;
