@@ -3,7 +3,6 @@ using Android.Content;
 using Android.Content.PM;
 using Android.Graphics;
 using Android.OS;
-using Android.Provider;
 using AndroidX.Core.Content;
 using WelteRix.Droid;
 using WelteRix.utilities;

@@ -1,14 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Newtonsoft.Json;
 
 using Xamarin.Forms;
 using System.Linq;
 using WelteRix.utilities;
-using WelteRix.messageBus;
 using WelteRix.xamarinFormsDrawingSkia;
-using WelteRix.singletons;
 using System.Reflection;
 using System.IO;
 using System.IO.Compression;
@@ -325,8 +322,8 @@ namespace WelteRix.xamarinFormsModals
         }
 
         /// <summary>
-        /// Reads the resource named by FullName, so favorites, which are not embedded resources,
-        /// get a null stream here.
+        /// Reads the resource named by FullName; favorites, which are not embedded resources (their
+        /// stream is null), are read from the library folder.
         /// </summary>
         private async void openScorePage(FileItem item)
         {
@@ -335,7 +332,7 @@ namespace WelteRix.xamarinFormsModals
             int dotIndex = item.FullName.LastIndexOf(".");
             var assembly = typeof(LibraryModal).GetTypeInfo().Assembly;
             Stream stream = assembly.GetManifestResourceStream(item.FullName);
-            byte[] data = ReadFully(stream);
+            byte[] data = stream != null ? ReadFully(stream) : await FileManagerPlatform.openFileLibrary(item.FullName);
             pickerResult.Data = data;
             // FileName is the short name plus the original extension, e.g. "Song" + ".mid" gives
             // "Song.mid"; FilePath keeps the full resource name.

@@ -13,6 +13,7 @@ using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
+using Application = Xamarin.Forms.Application;
 
 namespace Host
 {
@@ -553,6 +554,7 @@ namespace Host
                 case Image image: return sourceOf(image.Source);
                 case ImageButton button: return sourceOf(button.Source);
                 case SKCanvasView canvas: return canvas.CanvasSize.Width + "x" + canvas.CanvasSize.Height;
+                case WebView web: return pageOf(web.Source);
                 default: return null;
             }
         }
@@ -565,6 +567,22 @@ namespace Host
                 case UriImageSource uri: return uri.Uri?.ToString();
                 case null: return null;
                 default: return source.GetType().Name;
+            }
+        }
+
+        /// <summary>
+        /// What a WebView shows: its address, or the text of its HTML without the tags, shortened.
+        /// </summary>
+        static string pageOf(WebViewSource source)
+        {
+            switch (source)
+            {
+                case UrlWebViewSource url: return url.Url;
+                case HtmlWebViewSource html:
+                    string text = System.Text.RegularExpressions.Regex.Replace(html.Html ?? "", "<[^>]*>", " ");
+                    text = System.Text.RegularExpressions.Regex.Replace(System.Net.WebUtility.HtmlDecode(text), @"\s+", " ").Trim();
+                    return text.Length > 300 ? text.Substring(0, 300) + "..." : text;
+                default: return null;
             }
         }
 
