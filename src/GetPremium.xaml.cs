@@ -3,9 +3,7 @@ using System.Threading.Tasks;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using WelteRix.xamarinFormsUtilities;
 using WelteRix.xamarinFormsDrawingSkia;
-using WelteRix.xamarinControlsCustomized;
 using WelteRix.xamarinFormsModals;
 using WelteRix.utilities;
 using Plugin.InAppBilling;

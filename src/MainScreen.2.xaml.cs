@@ -1,5 +1,14 @@
+using System;
+using System.IO;
+using System.Threading.Tasks;
+using LocalizationDemo;
+using WelteRix.midi;
+using WelteRix.midiTools;
 using WelteRix.musicxmlUtilities;
+using WelteRix.sf2.soundfontFormat.samples;
 using WelteRix.utilities;
+using WelteRix.xamarinFormsDrawingSkia;
+using WelteRix.xamarinFormsModals;
 using Xamarin.Forms;
 
 namespace WelteRix
@@ -7,23 +16,120 @@ namespace WelteRix
     public partial class MainScreen : ContentPage
     {
         /// <summary>
+        /// One soundfont manager for the whole app, handed to every score screen and to the wizard.
+        /// </summary>
+        SoundfontManager soundfontManager = new SoundfontManager();
+        FileManagerPlatform fileManagerPlatform = new FileManagerPlatform();
+        TranslateExtension translateExt = new TranslateExtension();
+
+        /// <summary>
+        /// Turns a file into a score and opens it in a score screen. data may be null when only the
+        /// path is known (device folder, recent files); the file is read from the path then.
+        /// </summary>
+        public async Task openFileTask(string filePath, string fileName, byte[] data, bool fromOnlineLibrary)
+        {
+            try
+            {
+                if (data == null)
+                {
+                    data = await fileManagerPlatform.openFile(filePath);
+                }
+                scorepartwise score = readScore(fileName, data);
+                if (score == null)
+                {
+                    await DisplayAlert(translateExt.transltR("Error"), fileName, translateExt.transltR("Ok"));
+                    return;
+                }
+                await Navigation.PushAsync(new ScoreScreen(soundfontManager, filePath, fileName, score));
+            }
+            catch (Exception e)
+            {
+                await DisplayAlert(translateExt.transltR("Error"), e.Message, translateExt.transltR("Ok"));
+            }
+        }
+
+        /// <summary>
         /// The reading half of openFileTask: the score held by a .xml/.musicxml/.fnfm (MusicXML
-        /// text) or .mxl (zipped MusicXML) file, normalised for the viewer (480 divisions per
-        /// quarter, complete first-measure attributes). Null for any other extension.
+        /// text), .mxl (zipped MusicXML) or .mid/.midi/.kar file, normalised for the viewer (480
+        /// divisions per quarter, complete first-measure attributes). Null for any other extension.
         /// </summary>
         internal static scorepartwise readScore(string fileName, byte[] data)
         {
-            if (fileName.EndsWith(".mxl"))
+            string extension = Path.GetExtension(fileName).ToLowerInvariant();
+            scorepartwise score;
+            if (extension == ".mid" || extension == ".midi" || extension == ".kar")
             {
-                data = new MXLLoader().extractMXLFile(data);
+                MIDIFile midiFile = new MIDIFile();
+                midiFile.loadMidi(data);
+                score = new MidiMusicXMLConversor().midiToMusicXML(midiFile, 0);
             }
-            else if (!fileName.EndsWith(".xml") && !fileName.EndsWith(".musicxml") && !fileName.EndsWith(".fnfm"))
+            else if (extension == ".mxl")
+            {
+                score = new FileManager().loadMusicXMLFile(new MXLLoader().extractMXLFile(data));
+            }
+            else if (extension == ".xml" || extension == ".musicxml" || extension == ".fnfm")
+            {
+                score = new FileManager().loadMusicXMLFile(data);
+            }
+            else
             {
                 return null;
             }
-            scorepartwise score = new FileManager().loadMusicXMLFile(data);
             new MusicXMLoader().makeCConsistent(score);
             return score;
+        }
+
+        /// <summary>
+        /// Pushes a page that fills a result object and waits until it is gone, as FileDirectoryPicker
+        /// does.
+        /// </summary>
+        async Task pushAndWait(Page page)
+        {
+            TaskCompletionSource<bool> closed = new TaskCompletionSource<bool>();
+            page.Disappearing += (sender, e) => closed.TrySetResult(true);
+            await Navigation.PushAsync(page);
+            await closed.Task;
+        }
+
+        async void openLibrary()
+        {
+            FilePickerResult pickerResult = new FilePickerResult();
+            await pushAndWait(new LibraryModal(this, pickerResult));
+            if (pickerResult.Data != null)
+            {
+                await openFileTask(pickerResult.FilePath, pickerResult.FileName, pickerResult.Data, false);
+            }
+        }
+
+        async void openWorkspace()
+        {
+            // No file name: the picker opens in open mode.
+            FilePickerResult pickerResult = new FilePickerResult();
+            await pushAndWait(new FilePickerModal(pickerResult));
+            if (pickerResult.FilePath != null)
+            {
+                await openFileTask(pickerResult.FilePath, pickerResult.FileName, null, false);
+            }
+        }
+
+        async void openRecentFiles()
+        {
+            RecentFilePath recentFile = new RecentFilePath();
+            await pushAndWait(new RecentsModal(this, recentFile));
+            if (recentFile.FilePath != null)
+            {
+                await openFileTask(recentFile.FilePath, recentFile.FileName, null, false);
+            }
+        }
+
+        void openNewScore()
+        {
+            Navigation.PushAsync(new NewScore1Modal(soundfontManager, null, null));
+        }
+
+        void openHelp()
+        {
+            Navigation.PushAsync(new HelpModal(Constants.VERSION == Constants.PELRIRA_VERSION));
         }
     }
 }

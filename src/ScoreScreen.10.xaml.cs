@@ -1,23 +1,10 @@
 using SkiaSharp;
 using Color = Xamarin.Forms.Color;
 using Keyboard = Xamarin.Forms.Keyboard;
-using ForteInterpreter.FortissimoLogic.ForteAlgorithms.Enums;
-using WelteRix.net.sourceforge.lame;
-using WelteRix.net.sourceforge.sox;
-using WelteRix.Sheet_Music;
-using WelteRix.Sheet_Rendering;
-using WelteRix.SoundOutput;
 using Xamarin.Forms;
 using WelteRix.environmentModels;
 using Xamarin.Forms.Xaml;
-using Newtonsoft.Json;
-using PdfToSvg;
 using SkiaSharp.Views.Forms;
-using ForteInterpreter.FortissimoLogic;
-using ForteInterpreter.FortissimoLogic.ForteAlgorithms.Exceptions;
-using SkiaSharp.Views.Android;
-using static WelteRix.EncodeActivity;
-using static WelteRix.GeneralTools.MobileFunctions;
 using SKEncodedImageFormat = SkiaSharp.SKEncodedImageFormat;
 using View = Xamarin.Forms.View;
 

@@ -1,14 +1,8 @@
-using Forte.debugging;
-using Forte.iOs;
-using Newtonsoft.Json;
 using PDF;
 using WelteRix.environmentModels;
-using WelteRix.instrumentsView;
 using WelteRix.midi;
 using WelteRix.musicxml;
 using WelteRix.musicxmlUtilities;
-using WelteRix.scoreView;
-using WelteRix.scoreView.scoreNotes;
 using WelteRix.utilities;
 using WelteRix.xamarinFormsModals;
 using SkiaSharp;

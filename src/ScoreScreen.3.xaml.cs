@@ -7,18 +7,8 @@ using WelteRix.utilities;
 using WelteRix.environmentModels;
 using Xamarin.Essentials;
 using WelteRix.musicxmlUtilities;
-using WelteRix.environmentModels.percussionModels;
-using static WelteRix.environmentModels.InstrumentsContainer;
 using System.Net.Http;
-using Newtonsoft.Json;
-using WelteRix.musicxmlToMidi;
-using ZXing.QrCode;
-using ZXing.Common;
-using ZXing;
-using WelteRix.environmentModels.soundPlayModels;
-using WelteRix.siblingsScoresUtilities;
 using Plugin.InAppBilling;
-using WelteRix.repository;
 using Plugin.StoreReview;
 using SkiaSharp;
 

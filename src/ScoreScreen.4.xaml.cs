@@ -8,7 +8,6 @@ using WelteRix.viewers;
 using WelteRix.environmentModels;
 using SkiaSharp;
 using System.IO.Compression;
-using Plugin.DeviceInfo;
 
 namespace WelteRix
 {

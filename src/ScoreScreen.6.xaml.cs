@@ -1,9 +1,6 @@
 using System;
 using System.Threading.Tasks;
-using WelteRix.core;
-using WelteRix.coreControler;
 using WelteRix.environmentModels;
-using WelteRix.security;
 using WelteRix.utilities;
 using WelteRix.viewers;
 using WelteRix.xamarinFormsDrawingSkia;

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SkiaSharp;
-using WelteRix.scoreLib;
 using WelteRix.sf2.soundfontFormat.samples;
 using WelteRix.utilities;
 using WelteRix.xamarinFormsDrawingSkia;

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using WelteRix.filesManager.viewController;
-using WelteRix.musicxmlDataModel;
-using WelteRix.musicxmlTools;
 using WelteRix.musicxmlUtilities;
 using LocalizationDemo;
 

@@ -1,6 +1,5 @@
 using System;
 using Xamarin.Forms;
-using ZXing.Datamatrix.Encoder;
 using WelteRix.utilities;
 using LocalizationDemo;
 using WelteRix.xamarinFormsDrawingSkia;
@@ -90,12 +89,12 @@ namespace WelteRix.xamarinFormsModals
                                 new StackLayout{
                                     Children={
                                             new Label { HorizontalOptions= Xamarin.Forms.LayoutOptions.CenterAndExpand, TextColor = BUTTONS_COLOR,FontFamily="appfont", Text= translateExt.transltR("Name"), VerticalOptions = Xamarin.Forms.LayoutOptions.Center },
-                                            entryName = new Entry
+                                            (entryName = new Entry
                                             {
                                                 WidthRequest = 150,
                                                 TextColor = Color.Black,
                                                 BackgroundColor = Color.White
-                                            }
+                                            })
                                     },
                                     VerticalOptions = Xamarin.Forms.LayoutOptions.Center,
                                     HorizontalOptions =Xamarin.Forms.LayoutOptions.End,
@@ -104,12 +103,12 @@ namespace WelteRix.xamarinFormsModals
                                 new StackLayout{
                                     Children={
                                             new Label { HorizontalOptions= Xamarin.Forms.LayoutOptions.CenterAndExpand, TextColor = BUTTONS_COLOR,FontFamily="appfont", Text= translateExt.transltR("LastName"), VerticalOptions = Xamarin.Forms.LayoutOptions.Center },
-                                            entryLastName = new Entry
+                                            (entryLastName = new Entry
                                             {
                                                 WidthRequest = 150,
                                                 TextColor = Color.Black,
                                                 BackgroundColor = Color.White
-                                            }
+                                            })
                                     },
                                     VerticalOptions = Xamarin.Forms.LayoutOptions.Center,
                                     HorizontalOptions = Xamarin.Forms.LayoutOptions.End,
@@ -118,12 +117,12 @@ namespace WelteRix.xamarinFormsModals
                                 new StackLayout{
                                     Children={
                                             new Label { HorizontalOptions= Xamarin.Forms.LayoutOptions.CenterAndExpand, TextColor = BUTTONS_COLOR,FontFamily="appfont", Text= translateExt.transltR("Email"), VerticalOptions = Xamarin.Forms.LayoutOptions.Center },
-                                            entryEmail   = new Entry
+                                            (entryEmail   = new Entry
                                             {
                                                 WidthRequest = 150,
                                                 TextColor = Color.Black,
                                                 BackgroundColor = Color.White
-                                            }
+                                            })
                                     },
                                     VerticalOptions = Xamarin.Forms.LayoutOptions.Center,
                                     HorizontalOptions = Xamarin.Forms.LayoutOptions.End,
