@@ -24,6 +24,8 @@ public static class Launcher
     /// </summary>
     public static Activity Start()
     {
+        if (Environment.GetEnvironmentVariable("WELTERIX_LIBRARY_URL") == null)
+            Environment.SetEnvironmentVariable("WELTERIX_LIBRARY_URL", LibraryServer.Start());
         Type type = typeof(Launcher).Assembly.GetTypes()
             .FirstOrDefault(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
         if (type == null)

@@ -4,6 +4,7 @@ using WelteRix.utilities;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(WelteRix.CustomSlider), typeof(WelteRix.Droid.CustomSliderRenderer))]
 namespace WelteRix.Droid
 {
     public class CustomSliderRenderer : SliderRenderer

@@ -118,20 +118,19 @@ namespace WelteRix.OCR
 
         public static int getBlue(int color)
         {
-            // Assumes a non-negative value without an alpha byte; a packed ARGB int with alpha set
-            // would be negative and give wrong channels.
-            return color % 256;
+            // Masked, so the alpha byte of a packed ARGB int (negative when set) does not spill
+            // into the channels.
+            return color & 0xff;
         }
 
         public static int getGreen(int color)
         {
-            return (color / 256) % 256;
+            return (color >> 8) & 0xff;
         }
 
         public static int getRed(int color)
         {
-            // Not masked with % 256, so any bits above the red byte would end up in red.
-            return (color / 256 / 256);
+            return (color >> 16) & 0xff;
         }
 
         private int RGBToInt(int red, int green, int blue)

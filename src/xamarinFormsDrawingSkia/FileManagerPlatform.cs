@@ -26,6 +26,7 @@ namespace WelteRix.xamarinFormsDrawingSkia
         public static int DBX_CHOOSER_REQUEST = 2;
         public const string URL_DOWNLOAD_SOUNDFONTS_APP = "https://soundfonts.example/dl/soundfontApp/";
         private bool cancel;
+        private int imageWidth;
 
         public string getSoundfontsURL()
         {
@@ -287,6 +288,7 @@ namespace WelteRix.xamarinFormsDrawingSkia
         public async Task<int[]> getPixelsAsync(byte[] byteData)
         {
             Bitmap image = BitmapFactory.DecodeByteArray(byteData, 0, byteData.Length);
+            imageWidth = image.Width;
             int[] pixels = new int[image.Width * image.Height];
             image.GetPixels(pixels, 0, image.Width, 0, 0, image.Width, image.Height);
             return pixels;
@@ -294,7 +296,7 @@ namespace WelteRix.xamarinFormsDrawingSkia
 
         public int getImageWidth()
         {
-            return 0;
+            return imageWidth;
         }
 
         public int getImageHeight()

@@ -449,6 +449,7 @@ namespace Host
             }
             if (Ended)
                 return;
+            render();
             foreach (SKCanvasView canvas in onScreen().OfType<SKCanvasView>().ToList())
             {
                 if (canvas.Invalidated)

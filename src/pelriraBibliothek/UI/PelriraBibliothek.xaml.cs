@@ -92,10 +92,13 @@ namespace WelteRix.pelriraBibliothek.UI
 
     /// <summary>
     /// Opens the score behind a tapped cell. The file URL is rebuilt from the thumbnail source, so
-    /// it depends on updateItems having set that source. Empty cells keep a tap handler too.
+    /// it depends on updateItems having set that source. Empty cells keep a tap handler too, and
+    /// a tap on one does nothing.
     /// </summary>
     private async void openScore(Image imgScore, Label labelBibliothek)
     {
+      if (string.IsNullOrEmpty(labelBibliothek.Text))
+        return;
       Device.BeginInvokeOnMainThread((Action) (() => this.showLoadingMessage()));
       // Reverses the thumbnail naming in updateItems, e.g. "Song A-150x150.png" becomes "Song
       // A.pelrira".
@@ -109,8 +112,8 @@ namespace WelteRix.pelriraBibliothek.UI
       byte[] fileBinContent = fileContent;
       // The local file name comes from the label title plus ".pelrira", not from the URL. So "Song A"
       // is opened as "Song A.pelrira".
-      this.mainScreen.openFileTask((string) null, labelBibliothek.Text + ".pelrira", fileBinContent, true);
-      // The overlay is hidden only after openFileTask returns. If the download throws, the spinner
+      await this.mainScreen.openFileTask((string) null, labelBibliothek.Text + ".pelrira", fileBinContent, true);
+      // The overlay is hidden only after openFileTask has finished. If the download throws, the spinner
       // stays visible.
       Device.BeginInvokeOnMainThread((Action) (() => this.removeLoadingMessage()));
     }

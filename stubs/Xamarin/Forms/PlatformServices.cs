@@ -65,7 +65,7 @@ namespace Xamarin.Forms
 
         public void OpenUriAction(Uri uri)
         {
-            Phone.Print("browser: " + uri);
+            Xamarin.Essentials.Browser.OpenAsync(uri, Xamarin.Essentials.BrowserLaunchMode.SystemPreferred);
         }
 
         public void QuitApplication()
@@ -103,7 +103,7 @@ namespace Xamarin.Forms
 
         public IIsolatedStorageFile GetUserStoreForApplication()
         {
-            throw new NotSupportedException("no isolated storage on the device stand-in");
+            return new IsolatedStorage();
         }
     }
 
