@@ -49,8 +49,8 @@ namespace WelteRix
         }
 
         /// <summary>
-        /// The reading half of openFileTask: the score held by a .xml/.musicxml/.fnfm (MusicXML
-        /// text), .mxl (zipped MusicXML) or .mid/.midi/.kar file, normalised for the viewer (480
+        /// The reading half of openFileTask: the score held by a .xml/.musicxml/.fnfm/.pelrira
+        /// (MusicXML text), .mxl (zipped MusicXML) or .mid/.midi/.kar file, normalised for the viewer (480
         /// divisions per quarter, complete first-measure attributes). Null for any other extension.
         /// </summary>
         internal static scorepartwise readScore(string fileName, byte[] data)
@@ -67,7 +67,7 @@ namespace WelteRix
             {
                 score = new FileManager().loadMusicXMLFile(new MXLLoader().extractMXLFile(data));
             }
-            else if (extension == ".xml" || extension == ".musicxml" || extension == ".fnfm")
+            else if (extension == ".xml" || extension == ".musicxml" || extension == ".fnfm" || extension == ".pelrira")
             {
                 score = new FileManager().loadMusicXMLFile(data);
             }
