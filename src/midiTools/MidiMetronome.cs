@@ -166,9 +166,9 @@ namespace WelteRix.midiTools
 
                     double durationCur = 0;
                     double durationPrev = 0;
-                    // Clicks fall at 0, durBeat, ... up to and including the measure end, e.g. 4/4
-                    // over 1920 ticks clicks at 0, 480, 960, 1440 and 1920.
-                    while (durationCur <= durationMeasures[measureN])
+                    // Clicks fall at 0, durBeat, ... before the measure end, e.g. 4/4 over 1920
+                    // ticks clicks at 0, 480, 960 and 1440; the next measure clicks on its barline.
+                    while (durationCur < durationMeasures[measureN])
                     {
                         MIDIEventChannel mec = this.createMidiBeatEvent((long)(durationCur - durationPrev), volume);
                         track.getEvent().Add(mec);
@@ -176,11 +176,11 @@ namespace WelteRix.midiTools
                         durationCur += durBeat;
                     }
                     double durEndMeasure = durationMeasures[measureN] - durationPrev;
-                    // Positive only when the measure length is not a whole number of beats; the
-                    // leftover keeps later measures aligned.
+                    // A silent event (velocity 0) carries the rest of the measure, so later
+                    // measures stay aligned.
                     if (durEndMeasure > 0)
                     {
-                        MIDIEventChannel mec = this.createMidiBeatEvent((long)durEndMeasure, volume);
+                        MIDIEventChannel mec = this.createMidiBeatEvent((long)durEndMeasure, 0);
                         track.getEvent().Add(mec);
                     }
                 }

@@ -59,6 +59,15 @@ namespace WelteRix.utilities
         }
 
         /// <summary>
+        /// The score as a standard MIDI file, played as the viewer plays it (durs and tempos are the
+        /// viewer's, tempoPercent the tempo slider's, volume the volume slider's).
+        /// </summary>
+        public byte[] saveMidiFile(scorepartwise score, System.Collections.Generic.List<double> durs, System.Collections.Generic.List<direction> tempos, int tempoPercent, int volume)
+        {
+            return new MusicXMLMidiConversor().musicXMLToMidi(score, durs, tempos, tempoPercent, volume).saveMidi();
+        }
+
+        /// <summary>
         /// Reads MusicXML partwise text; the DOCTYPE is skipped, so nothing is fetched.
         /// </summary>
         public scorepartwise loadMusicXMLFile(byte[] data)
