@@ -3,7 +3,6 @@ using WelteRix.midi;
 using WelteRix.midiTools;
 using WelteRix.utilities;
 using WelteRix.xamarinFormsDrawingSkia;
-using WelteRix.xamarinFormsUICommon;
 using System.IO;
 using System;
 

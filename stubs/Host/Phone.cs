@@ -163,6 +163,7 @@ namespace Host
                     case "answer": Answer(unquote(rest)); break;
                     case "back": Back(); break;
                     case "wait": Wait(number(arg(words, 1))); break;
+                    case "usb": Usb(arg(words, 1)); break;
                     case "quit": stopped = true; break;
                     default: throw new Refused("unknown command " + words[0]);
                 }

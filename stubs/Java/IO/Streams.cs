@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 
 namespace Java.IO
 {
-    public class IOException : System.Exception
+    public class IOException : Java.Lang.Exception
     {
         public IOException(string message, System.Exception cause) : base(message, cause)
         {
@@ -20,7 +20,7 @@ namespace Java.IO
         public abstract int Read(byte[] buffer);
     }
 
-    public class FileInputStream : InputStream
+    public partial class FileInputStream : InputStream
     {
         readonly FileStream stream;
 
