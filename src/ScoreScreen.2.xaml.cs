@@ -634,7 +634,7 @@ namespace WelteRix
 
 
             sounfontManager.loadInstrumentsInMemory(instrumentsId, channels);
-            await sounfontManager.loadSamples(true);
+            await sounfontManager.loadSamples(false);
 
             removeLoadingMessage();
         }

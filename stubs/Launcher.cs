@@ -26,6 +26,8 @@ public static class Launcher
     {
         if (Environment.GetEnvironmentVariable("WELTERIX_LIBRARY_URL") == null)
             Environment.SetEnvironmentVariable("WELTERIX_LIBRARY_URL", LibraryServer.Start());
+        // On Android the app's local application data is its own files folder.
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Phone.DataFolder);
         Type type = typeof(Launcher).Assembly.GetTypes()
             .FirstOrDefault(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
         if (type == null)

@@ -28,5 +28,10 @@ namespace WelteRix.utilities
         /// F C G D A E B; flats are the same list read backwards.
         /// </summary>
         public static readonly int[] KEY_SIGNATURE_SHARPS = { 3, 0, 4, 1, 5, 2, 6 };
+
+        /// <summary>
+        /// Longest wait, in ms, between USB-MIDI packets before the player looks for a stop again.
+        /// </summary>
+        public const int MAX_TIME_MIDI_PACKG = 100;
     }
 }
