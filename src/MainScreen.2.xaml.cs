@@ -5,6 +5,7 @@ using LocalizationDemo;
 using WelteRix.midi;
 using WelteRix.midiTools;
 using WelteRix.musicxmlUtilities;
+using WelteRix.pelriraBibliothek;
 using WelteRix.sf2.soundfontFormat.samples;
 using WelteRix.utilities;
 using WelteRix.xamarinFormsDrawingSkia;
@@ -21,6 +22,8 @@ namespace WelteRix
         SoundfontManager soundfontManager = new SoundfontManager();
         FileManagerPlatform fileManagerPlatform = new FileManagerPlatform();
         TranslateExtension translateExt = new TranslateExtension();
+        BibliotekManager bibliotekManager = new BibliotekManager();
+        bool onBoardingShown;
 
         /// <summary>
         /// Turns a file into a score and opens it in a score screen. data may be null when only the
@@ -119,6 +122,18 @@ namespace WelteRix
             if (recentFile.FilePath != null)
             {
                 await openFileTask(recentFile.FilePath, recentFile.FileName, null, false);
+            }
+        }
+
+        /// <summary>
+        /// Only the PELRIRA edition has an online library; the Dropbox chooser that the other editions'
+        /// tile opened is not in the code.
+        /// </summary>
+        void openOnlineLibrary()
+        {
+            if (Constants.VERSION == Constants.PELRIRA_VERSION)
+            {
+                Navigation.PushAsync(new PelriraLogin(this, bibliotekManager));
             }
         }
 
