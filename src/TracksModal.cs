@@ -169,7 +169,8 @@ namespace WelteRix
                 Padding = new Thickness(0, 10, 0, 10),
                 Children = {
                     lbOutput,
-                    pickerOutputHeader
+                    pickerOutputHeader,
+                    buttonCheckSoundfonts
             }
             };
 

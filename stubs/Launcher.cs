@@ -28,6 +28,8 @@ public static class Launcher
             .FirstOrDefault(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
         if (type == null)
             throw new InvalidOperationException("no activity with MainLauncher = true is in the build");
+        if (Environment.GetEnvironmentVariable(SoundfontSite.Setting) == null)
+            Environment.SetEnvironmentVariable(SoundfontSite.Setting, SoundfontSite.Start());
         var activity = (Activity)Activator.CreateInstance(type);
         Phone.Launch(activity);
         return activity;

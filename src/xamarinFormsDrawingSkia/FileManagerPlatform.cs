@@ -24,7 +24,7 @@ namespace WelteRix.xamarinFormsDrawingSkia
     {
         public static MainActivity activity0;
         public static int DBX_CHOOSER_REQUEST = 2;
-        public const string URL_DOWNLOAD_SOUNDFONTS_APP = "https://soundfonts.example/dl/soundfontApp/";
+        public static string URL_DOWNLOAD_SOUNDFONTS_APP => Environment.GetEnvironmentVariable("WELTERIX_SOUNDFONT_SITE") ?? "https://soundfonts.example/dl/soundfontApp/";
         private bool cancel;
 
         public string getSoundfontsURL()

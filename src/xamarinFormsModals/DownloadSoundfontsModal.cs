@@ -387,7 +387,8 @@ namespace WelteRix.xamarinFormsModals
                     if (fileManagerPlatform.isCancel()){
                         break;
                     }
-                    await fileManagerPlatform.saveFileOnSoundfontsDirectory(sf2File, sf2);
+                    // A failed download (null) is not saved, so it leaves no empty file behind.
+                    if (sf2 != null) { await fileManagerPlatform.saveFileOnSoundfontsDirectory(sf2File, sf2); }
 
                     sf2FilesCount++;
                     // The list is read again after each save, so each new file shows up as soon as

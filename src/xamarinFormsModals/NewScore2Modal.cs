@@ -9,19 +9,10 @@ using SkiaSharp;
 using System.Reflection;
 using WelteRix.utilities;
 using SkiaSharp.Views.Forms;
-using static Xamarin.Essentials.Permissions;
-using WelteRix.parse.data;
 using WelteRix.musicxmlUtilities;
-using static WelteRix.xamarinFormsModals.ForteMainMenu;
 using static Plugin.InAppBilling.CrossInAppBilling;
-using WelteRix.memoryUtilities;
-using static LocalizationDemo.Views.FilePickerView;
 using System.Security.Cryptography;
 using LocalizationDemo;
-using static WelteRix.utilities.Settings;
-using WelteRix.personalization;
-using static WelteRix.utilities.ToolBar;
-using WelteRix.chordsUtilities;
 
 namespace WelteRix.xamarinFormsModals
 {

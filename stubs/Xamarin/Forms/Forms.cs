@@ -18,6 +18,9 @@ namespace Xamarin.Forms
             Device.PlatformServices = new PlatformServices();
             DependencyService.Register<ISystemResourcesProvider, SystemResources>();
             DependencyService.Register<IDeserializer, PropertiesStore>();
+            // The fonts that the app exports ([assembly: ExportFont]) and their loader, as Android's Init registers them.
+            Registrar.Registered.Register(typeof(EmbeddedFont), typeof(Platform.Android.EmbeddedFontLoader));
+            Registrar.RegisterAll(new[] { typeof(ExportFontAttribute) });
 
             // XAML names the SkiaSharp views by their assembly, SkiaSharp.Views.Forms; their stand-ins
             // are in this one.
