@@ -14,6 +14,8 @@ namespace WelteRix.plaform
     /// </summary>
     public class DrawPerformerPlatforms
     {
+        public const int ALLIGN_LEFT = 0, ALLIGN_CENTER = 1, ALLIGN_RIGHT = 2;
+        public const int TEXT_TYPOGRAPHY_REGULAR = 0, TEXT_TYPOGRAPHY_ONLY_BOLD = 1, TEXT_TYPOGRAPHY_ONLY_ITALIC = 2, TEXT_TYPOGRAPHY_BOLD_ITALIC = 3;
 
         private SKCanvas canvas;
         private SKTypeface midisoft;
