@@ -119,6 +119,8 @@ namespace Host
         /// </summary>
         internal static void Launch(Activity activity)
         {
+            // A new start replaces an app still on the screen in this process: its page goes away first.
+            shown?.SendDisappearing();
             Looper = new Looper();
             SynchronizationContext.SetSynchronizationContext(Looper);
             Activity = activity;

@@ -7,7 +7,7 @@ namespace WelteRix.Tests
 {
     public class HelpTests
     {
-        [Fact(Skip = "MainActivity is not in the build until ScoreScreen compiles; FileManagerPlatform (activity0), and so HelpModal, wait on it")]
+        [Fact]
         public void HelpIconShowsTheHelpPageAndItsLinkOpensTheBrowser()
         {
             StartTests.start();

@@ -10,16 +10,17 @@ namespace WelteRix.Tests
     public class StartTests
     {
         /// <summary>
-        /// Starts the app as Android does, with a data folder of its own.
+        /// Starts the app as Android does, with a data folder of its own, and skips the first-run tour.
         /// </summary>
         internal static void start()
         {
             string home = Path.Combine(Path.GetTempPath(), "welterix-test-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("WELTERIX_HOME", home);
             Launcher.Start();
+            Phone.Tap("lblSkip1");
         }
 
-        [Fact(Skip = "MainActivity is not in the build until ScoreScreen and FileManagerPlatform compile")]
+        [Fact]
         public void StartsOnMainScreenAndBackEndsTheApp()
         {
             start();

@@ -38,6 +38,9 @@ namespace SkiaSharp.Views.Forms
         {
             Invalidated = false;
             SKSize canvasSize = CanvasSize;
+            // The view has the size of its canvas on this screen (one pixel per unit), as a renderer lays it out.
+            if (Width != canvasSize.Width || Height != canvasSize.Height)
+                Layout(new Rectangle(0, 0, canvasSize.Width, canvasSize.Height));
             var info = new SKImageInfo((int)canvasSize.Width, (int)canvasSize.Height);
             using (SKSurface surface = SKSurface.Create(info))
             {
