@@ -1,7 +1,8 @@
 // Stand-in for Android.Media.MediaPlayer (Mono.Android) playing a MIDI file through the phone's synthesizer.
-// There is no synthesizer here: the player reads the standard MIDI file it is given, works out how long it
-// plays (its tempo changes included), and from Start is playing for that long, reporting its position by
-// the time gone. It prints what it plays.
+// The player reads the standard MIDI file it is given, works out how long it plays (its tempo changes
+// included), and from Start is playing for that long, reporting its position by the time gone. It prints what
+// it plays, and the phone's synthesizer is a plain one: each note sounds as a sine tone, appended from the
+// start position on to the speaker (the AudioTrack stand-in's speaker.wav).
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
@@ -17,6 +18,8 @@ namespace Android.Media
         private long startPosition;
         private readonly Stopwatch clock = new Stopwatch();
         private bool stopped;
+        private List<long[]> notes;
+        private const int SampleRate = 44100;
 
         public void SetDataSource(Java.IO.FileDescriptor fd)
         {
@@ -29,7 +32,8 @@ namespace Android.Media
 
         public void Prepare()
         {
-            duration = getMidiDuration(data);
+            notes = new List<long[]>();
+            duration = getMidiDuration(data, notes);
         }
 
         public void SeekTo(int msec)
@@ -46,6 +50,20 @@ namespace Android.Media
             stopped = false;
             clock.Restart();
             Phone.Print("media player: " + name + ", " + duration + " ms");
+            byte[] pcm = new byte[(int)System.Math.Max(0, duration - startPosition) * SampleRate / 1000 * 2];
+            foreach (long[] note in notes)
+            {
+                double frequency = 440 * System.Math.Pow(2, (note[2] - 69) / 12.0);
+                for (long i = System.Math.Max(note[0], startPosition) * SampleRate / 1000; i < note[1] * SampleRate / 1000; i++)
+                {
+                    long index = (i - startPosition * SampleRate / 1000) * 2;
+                    if (index + 1 >= pcm.Length)
+                        break;
+                    short sample = (short)(System.BitConverter.ToInt16(pcm, (int)index) + 3000 * System.Math.Sin(2 * System.Math.PI * frequency * i / SampleRate));
+                    System.BitConverter.GetBytes(sample).CopyTo(pcm, index);
+                }
+            }
+            new AudioTrack(Stream.Music, SampleRate, ChannelOut.Mono, Encoding.Pcm16bit, pcm.Length, AudioTrackMode.Static).Write(pcm, 0, pcm.Length);
         }
 
         public void Stop()
@@ -63,13 +81,16 @@ namespace Android.Media
         public int CurrentPosition => (int)System.Math.Min(duration, startPosition + (clock.IsRunning ? clock.ElapsedMilliseconds : 0));
 
         /// <summary>
-        /// Walks the tracks of a standard MIDI file (ticks per quarter note) for the tick of the last event
-        /// and the tempo changes, then adds up the time; 120 bpm until a tempo says otherwise.
+        /// Walks the tracks of a standard MIDI file (ticks per quarter note) for the tick of the last event,
+        /// the tempo changes and the notes, then adds up the time; 120 bpm until a tempo says otherwise. Each
+        /// note goes into notes as {start ms, end ms, key}.
         /// </summary>
-        private static long getMidiDuration(byte[] midi)
+        private static long getMidiDuration(byte[] midi, List<long[]> notes)
         {
             int division = (midi[12] << 8) | midi[13];
             SortedList<long, int> tempos = new SortedList<long, int>();
+            List<long[]> noteTicks = new List<long[]>();
+            Dictionary<int, long> sounding = new Dictionary<int, long>();
             long end = 0;
             int index = 14;
             while (index + 8 <= midi.Length)
@@ -102,12 +123,32 @@ namespace Android.Media
                     }
                     else
                     {
+                        int key = ((status & 0x0F) << 8) | midi[position];
+                        bool noteOn = (status & 0xF0) == 0x90 && midi[position + 1] > 0;
+                        if ((noteOn || (status & 0xF0) == 0x80 || (status & 0xF0) == 0x90) && sounding.TryGetValue(key, out long start))
+                        {
+                            noteTicks.Add(new long[] { start, tick, midi[position] });
+                            sounding.Remove(key);
+                        }
+                        if (noteOn)
+                        {
+                            sounding[key] = tick;
+                        }
                         position += (status & 0xF0) == 0xC0 || (status & 0xF0) == 0xD0 ? 1 : 2;
                     }
                 }
                 end = System.Math.Max(end, tick);
                 index = trackEnd;
             }
+            foreach (long[] note in noteTicks)
+            {
+                notes.Add(new long[] { toMilliseconds(note[0], tempos, division), toMilliseconds(note[1], tempos, division), note[2] });
+            }
+            return toMilliseconds(end, tempos, division);
+        }
+
+        private static long toMilliseconds(long end, SortedList<long, int> tempos, int division)
+        {
             double microseconds = 0;
             long lastTick = 0;
             int tempo = 500000;
