@@ -64,22 +64,23 @@ namespace WelteRix.Tests
         }
 
         [Fact]
-        public void MusicXmlMxlAndFnfmSavedByFileManagerReopenToTheSameNotes()
+        public void OpenedScoreIsNormalisedAndSavedMusicXmlMxlAndFnfmReopenToTheSameNotes()
         {
-            FileManager fileManager = new FileManager();
-            scorepartwise score = readTestScore();
+            byte[] file = File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "data", "two-parts.musicxml"));
+            scorepartwise score = MainScreen.readScore("two-parts.musicxml", file);
             string notes = describe(score);
             Assert.Equal(
-                "P1: |1 2 key-1 3/4 G2 dynamics,mf,below A4,2,quarter,1La +C5,2,quarter rest,2,quarter F4,2,quarter,tie-start,tied-start" +
-                " |2 F4,4,half,tie-stop,tied-stop rest,2,quarter right,lightheavy\n" +
-                "P2: |1 2 key-1 3/4 F4 rest,6,measure |2 B-12,6,half\n", notes);
+                "P1: |1 480 key-1 3/4 G2 dynamics,mf,below A4,480,quarter,1La +C5,480,quarter rest,480,quarter F4,480,quarter,tie-start,tied-start" +
+                " |2 F4,960,half,tie-stop,tied-stop rest,480,quarter right,lightheavy\n" +
+                "P2: |1 480 key-1 3/4 F4 rest,1440,measure |2 B-12,1440,half\n", notes);
             Assert.Equal("Voice", ((scorepart)score.partlist.Items[0]).partname.Value);
 
+            FileManager fileManager = new FileManager();
             byte[] musicXml = fileManager.saveMusicXMLFile(score);
             Assert.Contains("<!DOCTYPE score-partwise PUBLIC \"" + MusicXMLConstants.publicId + "\" \"" + MusicXMLConstants.systemID + "\">", Encoding.UTF8.GetString(musicXml));
-            Assert.Equal(notes, describe(fileManager.loadMusicXMLFile(musicXml)));
-            Assert.Equal(notes, describe(fileManager.loadMusicXMLFile(new MXLLoader().extractMXLFile(fileManager.saveMXLFile(score)))));
-            Assert.Equal(notes, describe(fileManager.loadMusicXMLFile(fileManager.saveFnfmFile(score))));
+            Assert.Equal(notes, describe(MainScreen.readScore("song.musicxml", musicXml)));
+            Assert.Equal(notes, describe(MainScreen.readScore("song.mxl", fileManager.saveMXLFile(score))));
+            Assert.Equal(notes, describe(MainScreen.readScore("song.fnfm", fileManager.saveFnfmFile(score))));
             Assert.Equal("song", fileManager.removeFileExtension("song.fnfm"));
         }
 
