@@ -577,6 +577,7 @@ namespace WelteRix
             if (sounfontManager.Sf2File.Count == 0)
             {
                 sounfontManager.cleanSoundfonts();
+                await sounfontManager.installDefaultSoundfont();
                 await sounfontManager.loadSoundfonts();
             }
 

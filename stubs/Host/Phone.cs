@@ -49,6 +49,8 @@ namespace Host
         static bool stopped;
         static Page shown;
         static string nextFile;
+        static string launchedIn;
+        static string sendingAwayIn;
 
         public static Looper Looper { get; private set; }
 
@@ -61,6 +63,8 @@ namespace Host
         {
             get
             {
+                if (sendingAwayIn != null)
+                    return sendingAwayIn;
                 string home = Environment.GetEnvironmentVariable("WELTERIX_HOME");
                 return string.IsNullOrEmpty(home)
                     ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".welterix")
@@ -119,8 +123,18 @@ namespace Host
         /// </summary>
         internal static void Launch(Activity activity)
         {
-            // A new start replaces an app still on the screen in this process: its page goes away first.
-            shown?.SendDisappearing();
+            // A new start replaces an app still on the screen in this process: its page goes away first, and what
+            // it saves then goes to its own data folder, not to the new start's.
+            sendingAwayIn = launchedIn;
+            try
+            {
+                shown?.SendDisappearing();
+            }
+            finally
+            {
+                sendingAwayIn = null;
+            }
+            launchedIn = DataFolder;
             Looper = new Looper();
             SynchronizationContext.SetSynchronizationContext(Looper);
             Activity = activity;
@@ -263,7 +277,7 @@ namespace Host
 
         public static void Tap(string target)
         {
-            Element element = find(target);
+            Element element = find(target, takesTap);
             switch (element)
             {
                 case Button button:
@@ -525,16 +539,42 @@ namespace Host
         /// The element on screen with that name (x:Name), else the first that shows that text, else the first
         /// of that type (a list or picker that has neither).
         /// </summary>
-        static Element find(string target)
+        static Element find(string target, Func<Element, bool> fits = null)
         {
             running();
             if (popups.Count > 0)
                 throw new Refused("answer the dialog on screen first: " + Dialog);
             List<Element> elements = onScreen().ToList();
+            // Of those, the first that fits (a tap goes to one that takes a tap, not to a title of the same text).
+            return match(elements.Where(e => fits != null && fits(e)).ToList(), target)
+                ?? match(elements, target)
+                ?? throw new Refused("nothing on screen is named or shows \"" + target + "\"");
+        }
+
+        static Element match(List<Element> elements, string target)
+        {
             return elements.FirstOrDefault(e => e.StyleId == target)
                 ?? elements.FirstOrDefault(e => textOf(e) == target || (e is Entry entry && entry.Placeholder == target))
-                ?? elements.FirstOrDefault(e => e.GetType().Name == target)
-                ?? throw new Refused("nothing on screen is named or shows \"" + target + "\"");
+                ?? elements.FirstOrDefault(e => e.GetType().Name == target);
+        }
+
+        /// <summary>
+        /// A finger reaches it (no overlay covers it) and it or an element around it takes a tap.
+        /// </summary>
+        static bool takesTap(Element element)
+        {
+            bool takes = element is Button || element is ImageButton || element is CheckBox || element is Switch;
+            for (Element e = element; e != null && !(e is Page); e = e.Parent)
+            {
+                if ((e as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().Any(t => t.NumberOfTapsRequired == 1) == true)
+                    takes = true;
+                // In a Grid, a later child with a background that fills the same cell lies over the ones before it.
+                if (e.Parent is Grid grid && e is View view && grid.Children.Skip(grid.Children.IndexOf(view) + 1).Any(over =>
+                        over.IsVisible && over.BackgroundColor != Color.Default && Grid.GetRow(over) == Grid.GetRow(view) && Grid.GetColumn(over) == Grid.GetColumn(view)
+                        && over.HorizontalOptions.Alignment == LayoutAlignment.Fill && over.VerticalOptions.Alignment == LayoutAlignment.Fill))
+                    return false;
+            }
+            return takes;
         }
 
         static T find<T>(string target) where T : Element

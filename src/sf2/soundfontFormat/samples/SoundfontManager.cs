@@ -177,18 +177,25 @@ namespace WelteRix.sf2.soundfontFormat.samples
 
 
 
-        public async Task loadSoundfonts()
+        /// <summary>
+        /// With no soundfont downloaded yet, the embedded default one is installed in the folder, so a
+        /// score can be played; the mixer leaves the folder empty until its soundfonts are downloaded.
+        /// </summary>
+        public async Task installDefaultSoundfont()
         {
             List<FilePickerResult> list = await this.fileManagerPlatform.getSoundfontsList();
-            // With no soundfont downloaded yet, the embedded default one is installed in the folder.
             if (list.Count == 0)
             {
                 Stream stream = GetEmbeddedResourceStream(typeof(MainScreen).GetTypeInfo().Assembly, "unison.SF2");
                 MemoryStream memoryStream = new MemoryStream();
                 stream.CopyTo(memoryStream);
                 await this.fileManagerPlatform.saveFileOnSoundfontsDirectory("unison.sf2", memoryStream.ToArray());
-                list = await this.fileManagerPlatform.getSoundfontsList();
             }
+        }
+
+        public async Task loadSoundfonts()
+        {
+            List<FilePickerResult> list = await this.fileManagerPlatform.getSoundfontsList();
             foreach (FilePickerResult filePickerResult in list)
             {
                 await this.loadSF2(filePickerResult.FilePath);
