@@ -149,7 +149,7 @@ namespace Host
                 switch (words[0])
                 {
                     case "screen": Print(Screen().TrimEnd()); break;
-                    case "tap": Tap(arg(words, 1)); break;
+                    case "tap": Tap(arg(words, 1), words.Count > 2 ? (int)number(words[2]) : 0); break;
                     case "type": Type(arg(words, 1), words.Count > 2 ? string.Join(" ", words.Skip(2)) : ""); break;
                     case "slide": Slide(arg(words, 1), number(arg(words, 2))); break;
                     case "choose": Choose(arg(words, 1), (int)number(arg(words, 2))); break;
@@ -261,9 +261,15 @@ namespace Host
             return text.ToString();
         }
 
-        public static void Tap(string target)
+        /// <summary>
+        /// The tap of the element named or showing target; index picks one of several that show the same (0 the first).
+        /// </summary>
+        public static void Tap(string target, int index = 0)
         {
             Element element = find(target);
+            if (index > 0)
+                element = onScreen().Where(e => e.StyleId == target || textOf(e) == target).ElementAtOrDefault(index)
+                    ?? throw new Refused("fewer than " + (index + 1) + " elements on screen are named or show \"" + target + "\"");
             switch (element)
             {
                 case Button button:

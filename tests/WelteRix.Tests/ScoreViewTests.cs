@@ -98,7 +98,7 @@ namespace WelteRix.Tests
             Phone.Wait(0.1);
         }
 
-        private static string notes(scorepartwisePartMeasure measure)
+        internal static string notes(scorepartwisePartMeasure measure)
         {
             return string.Join(" ", measure.Items.OfType<note>().Select(n => (n.hasChord() ? "+" : "") + (n.isRest() ? "rest" : n.getPitch().step + n.getPitch().octave) + "," + n.getDuration()));
         }

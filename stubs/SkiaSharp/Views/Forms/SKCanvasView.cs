@@ -15,9 +15,9 @@ namespace SkiaSharp.Views.Forms
         public bool EnableTouchEvents { get; set; }
 
         /// <summary>
-        /// From InvalidateSurface until the device paints the canvas.
+        /// From InvalidateSurface until the device paints the canvas; a new canvas is painted when first shown.
         /// </summary>
-        internal bool Invalidated { get; private set; }
+        internal bool Invalidated { get; private set; } = true;
 
         /// <summary>
         /// The device's screen, or less where the layout asks for less.
