@@ -136,7 +136,7 @@ namespace WelteRix.midiTools
                         // Clips the written value of this group at the bar line. Example: measure
                         // 1920 with 1800 already used and a 480 note leaves a written 120; the
                         // remaining 360 is split off below.
-                        double differenceWithMeasureDuration = totalTimeDurationPerMeasure + durationWithoutDivide - measureDuration;
+                        double differenceWithMeasureDuration = accumulatedTotalTimeDurationPerMeasure + durationWithoutDivide - measureDuration;
                         if (differenceWithMeasureDuration > 0)
                         {
                             durationWithoutDivide -= differenceWithMeasureDuration;
@@ -146,7 +146,7 @@ namespace WelteRix.midiTools
                         // closes instead of waiting for time that cannot be written.
                         if (durationWithoutDivide == 0 && differenceWithMeasureDuration > 0)
                         {
-                            totalTimeDurationPerMeasure = measureDuration;
+                            accumulatedTotalTimeDurationPerMeasure = measureDuration;
                         }
                         totalTimeDurationPerMeasure += durationWithoutDivide;
                         accumulatedTotalTimeDurationPerMeasure += durationWithoutDivide;
@@ -1120,9 +1120,9 @@ namespace WelteRix.midiTools
 
         /// <summary>
         /// Like getScoreDuration, but it may round up. After the optional dot it adds another half
-        /// when duration-half is at least half/2 and half is at most a quarter. Example: minimal 30
-        /// and duration 100 give library 60 and half 30. 60+30&lt;=100 makes 90, and
-        /// 100-30=70&gt;=15 makes 120.
+        /// when what is left, duration-library, is at least half/2 and half is at most a quarter.
+        /// Example: minimal 30 and duration 110 give library 60 and half 30. 60+30&lt;=110 makes 90,
+        /// and 110-90=20&gt;=15 makes 120; an exact value (480) stays as it is.
         /// </summary>
         private double getScoreDurationRoundedToNext(double duration, double minimalDuration, int ticksQuarter)
         {
@@ -1137,7 +1137,7 @@ namespace WelteRix.midiTools
             {
                 library += half;
             }
-            double differenceAfter = duration - half;
+            double differenceAfter = duration - library;
             if(differenceAfter >= half / 2 && half <= ticksQuarter)
             {
                 library += half;

@@ -5,9 +5,9 @@ namespace WelteRix.utilities
     /// <summary>
     /// An instrument offered for a new score or track: its shown and English names, its MIDI
     /// program (128 is the drum set), and the clefs, staff details and transposition its part
-    /// starts with.
+    /// starts with. Instrument lists are sorted by the shown name.
     /// </summary>
-    public class PresetInstrument
+    public class PresetInstrument : System.IComparable<PresetInstrument>
     {
         public string Name { get; set; }
         public string NameInEnglish { get; set; }
@@ -24,6 +24,11 @@ namespace WelteRix.utilities
             Clefs = clefs;
             Transpose = transpose;
             NameInEnglish = nameInEnglish;
+        }
+
+        public int CompareTo(PresetInstrument other)
+        {
+            return string.Compare(Name, other.Name);
         }
     }
 }

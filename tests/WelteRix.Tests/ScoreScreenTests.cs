@@ -36,7 +36,7 @@ namespace WelteRix.Tests
         /// Buys the editor from the score screen as a reader does (editor button, Get Premium, No to the
         /// newsletter, the purchase) with billing answering paid, then runs the steps in the editor edition.
         /// </summary>
-        static void asEditor(Action steps)
+        internal static void asEditor(Action steps)
         {
             IInAppBilling billing = CrossInAppBilling.Current;
             CrossInAppBilling.Current = new InAppBillingImplementation { AnswersPaid = true };
