@@ -33,14 +33,14 @@ namespace WelteRix.Tests
         [Fact]
         public void ThePelriraEditionRebrandsMainScreen()
         {
-            Xamarin.Forms.Forms.Init(null, null);
             Constants.VERSION = Constants.PELRIRA_VERSION;
             try
             {
-                var page = new MainScreen();
-                Assert.Equal("Play Along Orchestra", page.Title);
-                Assert.True(page.FindByName<Image>("imgPELRIRALogoLetters").IsVisible);
-                Assert.False(page.FindByName<Label>("txtForte").IsVisible);
+                start();
+                Assert.Equal("Play Along Orchestra", Phone.Top.Title);
+                string screen = Phone.Screen();
+                Assert.Contains("imgPELRIRALogoLetters Image", screen);
+                Assert.DoesNotContain("txtForte", screen);
             }
             finally
             {

@@ -17,7 +17,7 @@ namespace WelteRix.Tests
     public class SynthTests
     {
         /// <summary>
-        /// Output mode 1: the soundfont in the ForteSoundfonts folder is read into presets, the part's preset
+        /// Output mode 1: the embedded default soundfont, installed in the ForteSoundfonts folder, is read into presets, the part's preset
         /// is loaded on its channel as ScoreScreen.loadInstrumentsInMemory does, and ForteSynth plays the
         /// score's MIDI through the speaker (speaker.wav in the data folder).
         /// </summary>
@@ -26,21 +26,14 @@ namespace WelteRix.Tests
         {
             string home = Path.Combine(Path.GetTempPath(), "welterix-test-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("WELTERIX_HOME", home);
-            Directory.CreateDirectory(Path.Combine(home, "ForteSoundfonts"));
-            var assembly = typeof(SoundfontManager).Assembly;
-            using (Stream resource = assembly.GetManifestResourceStream(assembly.GetManifestResourceNames().Single(n => n.EndsWith("unison.SF2"))))
-            using (FileStream file = File.Create(Path.Combine(home, "ForteSoundfonts", "unison.sf2")))
-            {
-                resource.CopyTo(file);
-            }
-
             SoundfontManager soundfontManager = new SoundfontManager();
+            await soundfontManager.installDefaultSoundfont();
             await soundfontManager.loadSoundfonts();
             List<AudioCreation.soundfontFormat.samples.MidiPreset> presets = soundfontManager.getMidiPresets();
             Assert.Equal(new[] { "Tone 0 0", "Drums 0 128", "- None - -1 -1" }, presets.Select(p => p.Name + " " + p.Program + " " + p.Bank));
             MusicXMLDataReader dataReader = new MusicXMLDataReader();
             soundfontManager.loadInstrumentsInMemory(new List<int> { dataReader.getMidiPresetWithProgram(presets, 1, 1), dataReader.getMidiPresetWithProgram(presets, 1, 129) }, new List<int> { 1, 10 });
-            await soundfontManager.loadSamples(true);
+            await soundfontManager.loadSamples(false);
 
             // C4 E4 G4 C5, a quarter each at 240 bpm (120 at 200%): 250 ms a note.
             string scale = "<score-partwise version=\"3.0\"><part-list><score-part id=\"P1\"><part-name>Tone</part-name></score-part></part-list>" +
