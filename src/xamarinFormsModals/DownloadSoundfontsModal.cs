@@ -388,7 +388,10 @@ namespace WelteRix.xamarinFormsModals
                         break;
                     }
                     // A failed download (null) is not saved, so it leaves no empty file behind.
-                    if (sf2 != null) { await fileManagerPlatform.saveFileOnSoundfontsDirectory(sf2File, sf2); }
+                    if (sf2 != null)
+                    {
+                        await fileManagerPlatform.saveFileOnSoundfontsDirectory(sf2File, sf2);
+                    }
 
                     sf2FilesCount++;
                     // The list is read again after each save, so each new file shows up as soon as

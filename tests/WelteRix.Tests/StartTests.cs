@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using Host;
 using WelteRix.utilities;
-using Xamarin.Forms;
 using Xunit;
 
 namespace WelteRix.Tests
