@@ -27,13 +27,15 @@ namespace WelteRix
 
         /// <summary>
         /// Turns a file into a score and opens it in a score screen. data may be null when only the
-        /// path is known (device folder, recent files); the file is read from the path then.
+        /// path is known (device folder, recent files); the file is read from the path then, and goes
+        /// into the recent files once it opens.
         /// </summary>
         public async Task openFileTask(string filePath, string fileName, byte[] data, bool fromOnlineLibrary)
         {
             try
             {
-                if (data == null)
+                bool fromPath = data == null;
+                if (fromPath)
                 {
                     data = await fileManagerPlatform.openFile(filePath);
                 }
@@ -42,6 +44,10 @@ namespace WelteRix
                 {
                     await DisplayAlert(translateExt.transltR("Error"), fileName, translateExt.transltR("Ok"));
                     return;
+                }
+                if (fromPath)
+                {
+                    new RecentFileManager().saveRecentFile(filePath, fileName);
                 }
                 await Navigation.PushAsync(new ScoreScreen(soundfontManager, filePath, fileName, score));
             }

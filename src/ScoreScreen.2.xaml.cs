@@ -623,14 +623,17 @@ namespace WelteRix
                 }
             }
 
-            // A drum preset, program 1 in bank 129, is always added on channel 10 when no audible
+            // A drum preset, program 1 in bank 129, is added on channel 10 when no audible
             // part uses that channel. This presumably keeps percussion available, for example for
-            // the metronome. If no preset matches, drumsIndex may be negative.
+            // the metronome. If no preset matches (a soundfont without drums), no channel is added.
             if (!drumsOnit)
             {
                 int drumsIndex = dataReader.getMidiPresetWithProgram(sounfontManager.getMidiPresets(), 1, 129);
-                channels.Add(10);
-                instrumentsId.Add(drumsIndex);
+                if (drumsIndex >= 0)
+                {
+                    channels.Add(10);
+                    instrumentsId.Add(drumsIndex);
+                }
             }
 
 

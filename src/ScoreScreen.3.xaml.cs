@@ -811,6 +811,8 @@ namespace WelteRix
                     }
                 }
             }
+            // The changes of every part make one undo step, which marks the score unsaved.
+            scoreViewer.getScoreEditor().saveUndoRedoOperations();
             // The popup is removed before the redraw, so stackLayoutMeasureDur is already null
             // when updateGraphicData runs.
             removeMeasureDurationAlert();

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using WelteRix.midi;
 using WelteRix.midiTools;
 
@@ -7,10 +8,11 @@ namespace WelteRix.musicxmlUtilities
 {
     /// <summary>
     /// Turns a score, normalised to 480 divisions per quarter, into a MIDI file of 480 ticks per
-    /// quarter: a first track with the tempo changes, then one track per audible part (mute/solo)
-    /// with its name, bank, program, volume and pan and its notes. The measures follow the play
-    /// order of the viewer (repeats and jumps), each taking its duration in dursMeasures, so the
-    /// player's positions and the metronome match the file.
+    /// quarter: a first track with the tempo changes and the first part's time signatures, then one
+    /// track per audible part (mute/solo) with its name, bank, program, volume and pan, its key
+    /// signatures and its notes. The measures follow the play order of the viewer (repeats and
+    /// jumps), each taking its duration in dursMeasures, so the player's positions and the
+    /// metronome match the file.
     /// </summary>
     public class MusicXMLMidiConversor
     {
@@ -46,7 +48,7 @@ namespace WelteRix.musicxmlUtilities
             midiFile.setFormat(MIDIConstants.MIDIFormatMultipleTrack);
             midiFile.setTimeDivisions((short)TQN);
             midiFile.setTrack(new List<MIDITrack>());
-            midiFile.getTrack().Add(getTempoTrack(measuresOrder, measuresStart, dursMeasures, tempos, tempoPercent));
+            midiFile.getTrack().Add(getTempoTrack(scorepartwise1, measuresOrder, measuresStart, dursMeasures, tempos, tempoPercent));
 
             List<String> audibleTracks = dataReader.getAudibleTracks(scorepartwise1);
             for (int track = 0; track < scorepartwise1.part.Length; track++)
@@ -87,9 +89,10 @@ namespace WelteRix.musicxmlUtilities
 
         /// <summary>
         /// The tempo in force where the file starts and where the order jumps is the last one set
-        /// before that measure (120 when there is none), as the player counts it.
+        /// before that measure (120 when there is none), as the player counts it, unless a tempo is
+        /// set at the start of that measure. A time signature goes where a measure's attributes set it.
         /// </summary>
-        private MIDITrack getTempoTrack(List<int> measuresOrder, List<long> measuresStart, List<double> dursMeasures, List<direction> tempos, int tempoPercent)
+        private MIDITrack getTempoTrack(scorepartwise scorepartwise1, List<int> measuresOrder, List<long> measuresStart, List<double> dursMeasures, List<direction> tempos, int tempoPercent)
         {
             List<MIDIEvent> events = new List<MIDIEvent>();
             for (int i = 0; i < measuresOrder.Count; i++)
@@ -99,7 +102,15 @@ namespace WelteRix.musicxmlUtilities
                 {
                     continue;
                 }
-                if (i == 0 || measuresOrder[i - 1] + 1 != measureN)
+                object[] items = measureN < scorepartwise1.part[0].measure.Length ? scorepartwise1.part[0].measure[measureN].Items : null;
+                foreach (attributes attributes in (items ?? new object[0]).OfType<attributes>().Where(attributes => attributes.time != null))
+                {
+                    // Data: beats, the power of two of the beat type, 24 clocks a click, 8 32nds a quarter.
+                    time time = attributes.time[0];
+                    events.Add(createMetaEvent(MIDIConstants.MetaEventTimeSignature, "" + (char)int.Parse(time.beats[0]) + (char)(int)Math.Log2(int.Parse(time.beatType[0])) + (char)24 + (char)8, measuresStart[i]));
+                }
+                bool tempoAtStart = tempos.Exists(direction => direction.sound != null && direction.sound.measureN == measureN && direction.sound.durAcumuladaInMeasure == 0);
+                if ((i == 0 || measuresOrder[i - 1] + 1 != measureN) && !tempoAtStart)
                 {
                     sound previousSound = new sound();
                     previousSound.tempo = MIDIConstants.defaultTempoBPM;
@@ -130,18 +141,24 @@ namespace WelteRix.musicxmlUtilities
         /// </summary>
         private MIDIEventMeta createTempoEvent(int bpm, long tick)
         {
-            MIDIEventMeta tempoEvent = new MIDIEventMeta();
-            tempoEvent.setDeltaTime(tick);
-            tempoEvent.setType(MIDIConstants.MetaEventSetTempo);
-            tempoEvent.setData(midiUtilities.getMidiTempoFromBPM(bpm));
-            return tempoEvent;
+            return createMetaEvent(MIDIConstants.MetaEventSetTempo, midiUtilities.getMidiTempoFromBPM(bpm), tick);
+        }
+
+        private MIDIEventMeta createMetaEvent(byte type, string data, long tick)
+        {
+            MIDIEventMeta metaEvent = new MIDIEventMeta();
+            metaEvent.setDeltaTime(tick);
+            metaEvent.setType(type);
+            metaEvent.setData(data);
+            return metaEvent;
         }
 
         /// <summary>
-        /// Voices are placed with backup and forward; a chord note starts with the note before it;
-        /// tied notes sound as one; dynamics marks set the velocity of the notes after them; grace
-        /// notes take no time and are not played. A note without a duration (the editor's preview
-        /// score, MusicXMLDataWriter.getEmptyScoreToPlay) sounds for a quarter.
+        /// A key signature goes where the part's attributes set a key (fifths as a signed byte, then
+        /// major or minor). Voices are placed with backup and forward; a chord note starts with the
+        /// note before it; tied notes sound as one; dynamics marks set the velocity of the notes
+        /// after them; grace notes take no time and are not played. A note without a duration (the
+        /// editor's preview score, MusicXMLDataWriter.getEmptyScoreToPlay) sounds for a quarter.
         /// </summary>
         private MIDITrack getPartTrack(scorepartwise scorepartwise1, int track, List<int> measuresOrder, List<long> measuresStart, List<double> dursMeasures, int volume)
         {
@@ -161,6 +178,7 @@ namespace WelteRix.musicxmlUtilities
             // MusicXML pan: -90 hard left, 90 hard right.
             setUp.Add(midiUtilities.createPanEvent(Math.Max(0, Math.Min(MIDIConstants.VALUE_BYTE_MAX, dataReader.getPan(scorePart) * 64 / 90 + 64)), channel));
 
+            List<MIDIEvent> keys = new List<MIDIEvent>();
             List<MidiNote> notes = new List<MidiNote>();
             // The note still held by a tie, by key.
             Dictionary<int, MidiNote> tiedNotes = new Dictionary<int, MidiNote>();
@@ -187,6 +205,12 @@ namespace WelteRix.musicxmlUtilities
                     else if (item is direction)
                     {
                         velocity = getVelocity((direction)item, velocity);
+                    }
+                    else if (item is attributes && ((attributes)item).key != null)
+                    {
+                        key key = ((attributes)item).key[0];
+                        byte mode = key.Items != null && Array.IndexOf(key.Items, "minor") >= 0 ? MIDIConstants.minor : MIDIConstants.major;
+                        keys.Add(createMetaEvent(MIDIConstants.MetaEventKeySignature, "" + (char)(key.getFifthsInt() & 0xFF) + (char)mode, measuresStart[i] + (long)position));
                     }
                     else if (item is note && !((note)item).isGraceNote())
                     {
@@ -240,7 +264,7 @@ namespace WelteRix.musicxmlUtilities
             }
 
             // Note-offs go before the note-ons of the same tick, so a note struck again is not cut.
-            List<MIDIEvent> events = new List<MIDIEvent>();
+            List<MIDIEvent> events = keys;
             foreach (MidiNote midiNote in notes)
             {
                 midiNote.MIDIEventNoteOff.setDeltaTime((long)midiNote.DurationAtEnd);

@@ -6,8 +6,8 @@ using static WelteRix.xamarinFormsModals.LibraryModal;
 namespace WelteRix.utilities
 {
     /// <summary>
-    /// The files last saved, newest first. They are kept in Application.Properties, one "path TAB name"
-    /// line each, so the list outlasts a restart.
+    /// The files last opened from the phone or saved, newest first. They are kept in
+    /// Application.Properties, one "path TAB name" line each, so the list outlasts a restart.
     /// </summary>
     public class RecentFileManager
     {

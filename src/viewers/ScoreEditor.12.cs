@@ -551,6 +551,11 @@ namespace WelteRix.viewers
             return columnMeasureRep;
         }
 
+        public ScoreViewer getScoreViewer()
+        {
+            return scoreViewer;
+        }
+
 
 
         /// <summary>

@@ -383,8 +383,9 @@ using Xamarin.Forms;
                         txtInputComposer.Text, txtInputPoet.Text, txtCopyright.Text);
                     score.identification = musicXMLDataWriter.createIdentification(txtCopyright.Text);
                     // The editor is refreshed after the credits and identification are replaced,
-                    // so the redraw shows the new text.
+                    // so the redraw shows the new text, and the score is marked unsaved.
                     scoreEditor.updateGraphicData();
+                    scoreEditor.getScoreViewer().getScoreScreen().updateSaveFileIcon(false);
                 }
                 // Removes the page captured above, not the current top. In the new-score path this
                 // takes this modal out from under the next step, so going back from there skips

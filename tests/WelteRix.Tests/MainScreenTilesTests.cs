@@ -63,6 +63,13 @@ namespace WelteRix.Tests
         public void AScoreSavedAsIsListedInRecentFilesAndReopensAfterARestart()
         {
             StartTests.start();
+            // The reader records a score it opens from the Workspace tile; not the library's samples.
+            string workspace = Path.Combine(Phone.DataFolder, "ForteWorkspace");
+            Directory.CreateDirectory(workspace);
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "data", "two-parts.musicxml"), Path.Combine(workspace, "two-parts.musicxml"));
+            Phone.Tap("frameFolder");
+            Phone.Select("ListView", 0);
+            Phone.Back();
             Phone.Tap("frameLibrary");
             Phone.Select("ListView", 3);
             ScoreScreenTests.asEditor(() =>
@@ -75,11 +82,14 @@ namespace WelteRix.Tests
             });
             Launcher.Start();
             Phone.Tap("layRecentFiles");
-            string screen = Phone.Screen();
-            Assert.Contains("kept.musicxml", screen);
-            Assert.Contains(Path.Combine(Phone.DataFolder, "ForteWorkspace", "kept.musicxml"), screen);
+            Assert.EndsWith("ListView\n  [0] musicxml_file.png | kept.musicxml | " + Path.Combine(workspace, "kept.musicxml") +
+                "\n  [1] musicxml_file.png | two-parts.musicxml | " + Path.Combine(workspace, "two-parts.musicxml") + "\n", Phone.Screen());
             Phone.Select("ListView", 0);
             Assert.Equal("G4,480 B4,480 D5,480", ScoreViewTests.notes(shownScore().part[0].measure[0]));
+            Phone.Back();
+            Phone.Tap("layRecentFiles");
+            Phone.Select("ListView", 1);
+            Assert.Equal("A4,480 +C5,480 rest,480 F4,480", ScoreViewTests.notes(shownScore().part[0].measure[0]));
         }
 
         [Fact]

@@ -10,14 +10,14 @@ namespace WelteRix.Tests
 {
     public class PlayTests
     {
-        // Two 2/4 measures at 480 divisions (as the app normalises scores), repeated: a violin with a
+        // Two 2/4 measures at 480 divisions (as the app normalises scores), repeated: a violin in F with a
         // tempo, a dynamics mark, a chord, a rest and a tie over the barline; a snare on channel 10.
         const string score =
             "<score-partwise version=\"3.0\"><part-list>" +
             "<score-part id=\"P1\"><part-name>Violin</part-name><midi-instrument id=\"P1-I1\"><midi-channel>1</midi-channel><midi-program>41</midi-program><volume>100</volume><pan>-45</pan></midi-instrument></score-part>" +
             "<score-part id=\"P2\"><part-name>Drums</part-name><score-instrument id=\"P2-I39\"><instrument-name>Snare</instrument-name></score-instrument>" +
             "<midi-instrument id=\"P2-I39\"><midi-channel>10</midi-channel><midi-unpitched>39</midi-unpitched></midi-instrument></score-part></part-list>" +
-            "<part id=\"P1\"><measure number=\"1\"><attributes><divisions>480</divisions><time><beats>2</beats><beat-type>4</beat-type></time></attributes>" +
+            "<part id=\"P1\"><measure number=\"1\"><attributes><divisions>480</divisions><key><fifths>-1</fifths></key><time><beats>2</beats><beat-type>4</beat-type></time></attributes>" +
             "<direction><direction-type><dynamics><p/></dynamics></direction-type><sound tempo=\"90\"/></direction>" +
             "<note><pitch><step>C</step><octave>4</octave></pitch><duration>480</duration></note>" +
             "<note><chord/><pitch><step>E</step><alter>-1</alter><octave>4</octave></pitch><duration>480</duration></note>" +
@@ -79,13 +79,17 @@ namespace WelteRix.Tests
             List<direction> tempos = new List<direction> { tempo };
             List<double> durs = new List<double> { 960, 960 };
 
-            string midi = describe(fileManager.saveMidiFile(scorePartwise, durs, tempos, 50, 100));
+            byte[] midiBytes = fileManager.saveMidiFile(scorePartwise, durs, tempos, 50, 100);
+            string midi = describe(midiBytes);
             Assert.Equal(
-                " tempo60@0 tempo45@0 tempo60@1920 tempo45@1920\n" +
+                " tempo45@0 tempo45@1920\n" +
                 " 0:cc0=0@0 0:program40@0 0:cc7=127@0 0:cc10=32@0" +
                 " 0:+60/30@0 0:+63/30@0 0:-60@480 0:-63@480 0:+67/30@720 0:-67@1440 0:+67/30@1440 0:-67@1920" +
                 " 0:+60/30@1920 0:+63/30@1920 0:-60@2400 0:-63@2400 0:+67/30@2640 0:-67@3360 0:+67/30@3360 0:-67@3840\n" +
                 " 9:cc0=0@0 9:program0@0 9:cc7=101@0 9:cc10=64@0 9:+38/88@0 9:-38@480 9:+38/88@1920 9:-38@2400\n", midi);
+            // Reopened, the file keeps the meter and the key.
+            attributes reopened = MainScreen.readScore("saved.mid", midiBytes).part[0].measure[0].Items.OfType<attributes>().First();
+            Assert.Equal("2/4 -1", reopened.time[0].beats[0] + "/" + reopened.time[0].beatType[0] + " " + reopened.key[0].getFifthsInt());
             // The player turns positions back into the score at the speed the file was made for.
             Assert.Equal(50, scorePartwise.playSpeed);
 

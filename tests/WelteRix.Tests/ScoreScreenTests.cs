@@ -120,6 +120,38 @@ namespace WelteRix.Tests
         }
 
         [Fact]
+        public void MeasureDurationAndScoreInformationChangesAreSavedInPlace()
+        {
+            openFromFolder("two-parts.musicxml", testScore);
+            string file = Path.Combine(workspace, "two-parts.musicxml");
+            asEditor(() =>
+            {
+                Phone.Tap("btnEditor");
+                Phone.Tap("btnTimes");
+                Phone.Touch("canvasView", 300, 200);
+                Phone.Tap("btnMeasureProperties");
+                // Two beats instead of three: the first measure loses its last quarter.
+                Phone.Choose("Picker", 1);
+                Phone.Tap("Ok");
+                Phone.Back();
+                Assert.Contains("Save the changes before closing?", Phone.Screen());
+                Phone.Tap("Cancel");
+                Phone.Tap("imageSaveFile");
+                Assert.Equal("A4,480 +C5,480 rest,480", ScoreViewTests.notes(MainScreen.readScore(file, File.ReadAllBytes(file)).part[0].measure[0]));
+
+                Phone.Tap("btnSettings");
+                Phone.Tap("btnFileSettings");
+                Phone.Type("CustomEntry", "Renamed");
+                Phone.Tap("Done");
+                Phone.Back();
+                Assert.Contains("Save the changes before closing?", Phone.Screen());
+                Phone.Tap("Cancel");
+                Phone.Tap("imageSaveFile");
+                Assert.Contains(">Renamed</credit-words>", File.ReadAllText(file));
+            });
+        }
+
+        [Fact]
         public void PdfExportWritesAPagePerScorePage()
         {
             // 250 whole notes: at the PDF's page width 17 measures a line and 10 lines a page, so two pages.

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Text;
 using Host;
 using Plugin.InAppBilling;
@@ -37,6 +38,16 @@ namespace WelteRix.Tests
                 Phone.Tap("Done");
                 Phone.Wait(1);
                 Assert.Contains("  [0] Test Organ\n  [1] - None -\n", Phone.Screen());
+                // Test Organ has no drum kit: the parts play with its organ and the app goes on.
+                Phone.Choose("- None -", 0);
+                Phone.Choose("- None -", 0);
+                Phone.Tap("Done");
+                Phone.Tap("btnPlayBack");
+                Phone.Wait(2);
+                Assert.Contains(File.ReadAllBytes(Path.Combine(Phone.DataFolder, "speaker.wav")).Skip(44), b => b != 0);
+                Phone.Touch("canvasView", 600, 400);
+                Phone.Wait(1);
+                Assert.Contains("btnPlayBack", Phone.Screen());
             }
             finally
             {

@@ -50,7 +50,7 @@ namespace Android.Media
             stopped = false;
             clock.Restart();
             Phone.Print("media player: " + name + ", " + duration + " ms");
-            byte[] pcm = new byte[(int)System.Math.Max(0, duration - startPosition) * SampleRate / 1000 * 2];
+            byte[] pcm = new byte[System.Math.Max(0, duration - startPosition) * SampleRate / 1000 * 2];
             foreach (long[] note in notes)
             {
                 double frequency = 440 * System.Math.Pow(2, (note[2] - 69) / 12.0);
