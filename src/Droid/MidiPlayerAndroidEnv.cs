@@ -38,6 +38,10 @@ namespace WelteRix.Droid
 
                 Java.IO.FileInputStream fileInput = new Java.IO.FileInputStream(filePath);
 
+                if (midiPlayerOS != null)
+                {
+                    midiPlayerOS.Release();
+                }
                 midiPlayerOS = new MediaPlayer();
                 midiPlayerOS.SetDataSource(fileInput.FD);
                 // Prepare is synchronous and must finish before SeekTo and Start.

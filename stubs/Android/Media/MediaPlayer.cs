@@ -73,6 +73,14 @@ namespace Android.Media
             clock.Stop();
         }
 
+        /// <summary>
+        /// A released player stops sounding; it is not used again.
+        /// </summary>
+        public void Release()
+        {
+            Stop();
+        }
+
         public bool IsPlaying => clock.IsRunning && !stopped && startPosition + clock.ElapsedMilliseconds < duration;
 
         /// <summary>
