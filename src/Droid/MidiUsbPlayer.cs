@@ -205,6 +205,8 @@ namespace WelteRix.Droid
                 // Also reached once every package has been sent, so isPlaying turns false at the
                 // end.
                 playing = false;
+                connection.ReleaseInterface(mUsbReceiver.intf);
+                connection.Close();
 
             }
         }

@@ -113,6 +113,7 @@ namespace Android.Hardware.Usb
     public class UsbDeviceConnection
     {
         private readonly UsbDevice device;
+        private bool closed;
 
         internal UsbDeviceConnection(UsbDevice device)
         {
@@ -124,14 +125,25 @@ namespace Android.Hardware.Usb
             return true;
         }
 
+        public bool ReleaseInterface(UsbInterface intf)
+        {
+            return !closed;
+        }
+
+        public void Close()
+        {
+            closed = true;
+        }
+
         /// <summary>
-        /// The bytes sent, or -1 when the device is gone or the endpoint is not an OUT endpoint.
+        /// The bytes sent, or -1 when the connection is closed, the device is gone or the endpoint is not an OUT
+        /// endpoint.
         /// </summary>
         public int BulkTransfer(UsbEndpoint endpoint, byte[] buffer, int length, int timeout)
         {
             lock (UsbManager.attached)
             {
-                if (endpoint.Direction != UsbAddressing.Out || !UsbManager.attached.ContainsValue(device))
+                if (closed || endpoint.Direction != UsbAddressing.Out || !UsbManager.attached.ContainsValue(device))
                 {
                     return -1;
                 }
