@@ -43,17 +43,39 @@ namespace PDF
                                 "/CreationDate (D:" + nowTime + ")\n" +
                                 "/ModDate (D:"+ nowTime+ ")\n" +
                                 ">>\n" +
-                                "endobj\n" +
-                                "xref\n" +
+                                "endobj\n";
+            // The header comes first, then each page's objects in picture order, then the page
+            // tree, catalog, info and trailer. getFileContent joins the parts in this order.
+            List<sbyte[]> fileContents = new List<sbyte[]>();
+            sbyte[] firstPartBytes = StringHelper.GetBytes(firstPart);
+            sbyte[] lastPartBytes = StringHelper.GetBytes(lastPart);
+            fileContents.Add(firstPartBytes);
+            int[] offsets = new int[P + 1];
+            int offset = firstPartBytes.Length;
+            for(int i = 0; i < pictures.Count; i++)
+            {
+                sbyte[] page = getPageFromImage(pictures[i],i);
+                int realP = (i + 1) * 3;
+                offsets[realP] = offset;
+                offsets[realP + 1] = offset + lastIndexOf(page, "\n" + (realP + 1).ToString() + " 0 obj\n") + 1;
+                offsets[realP + 2] = offset + lastIndexOf(page, "\n" + (realP + 2).ToString() + " 0 obj\n") + 1;
+                offset += page.Length;
+                fileContents.Add(page);
+            }
+            offsets[2] = offset;
+            offsets[1] = offset + lastPart.IndexOf("\n1 0 obj\n", StringComparison.Ordinal) + 1;
+            offsets[P] = offset + lastPart.IndexOf("\n" + P.ToString() + " 0 obj\n", StringComparison.Ordinal) + 1;
+            offset += lastPartBytes.Length;
+            fileContents.Add(lastPartBytes);
+            StringBuilder entries = new StringBuilder();
+            for (int n = 1; n <= P; n++)
+            {
+                entries.Append(offsets[n].ToString("D10") + " 00000 n \n");
+            }
+            string xrefPart = "xref\n" +
                                 "0 "+(P+1).ToString()+"\n" +
-                                "0000000000 65535 f\n" +
-                                "0000224088 00000 n\n" +
-                                "0000224031 00000 n\n" +
-                                "0000000015 00000 n\n" +
-                                "0000222920 00000 n\n" +
-                                "0000222815 00000 n\n" +
-                                "0000224153 00000 n\n" +
-                                "0000223050 00000 n\n" +
+                                "0000000000 65535 f \n" +
+                                entries.ToString() +
                                 "trailer\n" +
                                 "<<\n" +
                                 "/Size " + (P+1).ToString() + "\n" +
@@ -61,19 +83,9 @@ namespace PDF
                                 "/Info " + (P).ToString() + " 0 R\n" +
                                 ">>\n" +
                                 "startxref\n" +
-                                "0\n" +
+                                offset.ToString() + "\n" +
                                 "%% EOF";
-            // The header comes first, then each page's objects in picture order, then the page
-            // tree, catalog, info and trailer. getFileContent joins the parts in this order.
-            List<sbyte[]> fileContents = new List<sbyte[]>();
-            sbyte[] firstPartBytes = StringHelper.GetBytes(firstPart);
-            sbyte[] lastPartBytes = StringHelper.GetBytes(lastPart);
-            fileContents.Add(firstPartBytes);
-            for(int i = 0; i < pictures.Count; i++)
-            {
-                fileContents.Add(getPageFromImage(pictures[i],i));
-            }
-            fileContents.Add(lastPartBytes);
+            fileContents.Add(StringHelper.GetBytes(xrefPart));
             return getFileContent(fileContents);
 
         }
@@ -169,6 +181,21 @@ namespace PDF
                 ret[i] =(sbyte) data[i];
             }
             return ret;
+        }
+
+        /// <summary>
+        /// Returns the index of the last occurrence of text in data, or -1 if absent.
+        /// </summary>
+        private int lastIndexOf(sbyte[] data, string text)
+        {
+            sbyte[] pattern = StringHelper.GetBytes(text);
+            for (int i = data.Length - pattern.Length; i >= 0; i--)
+            {
+                int j = 0;
+                while (j < pattern.Length && data[i + j] == pattern[j]) j++;
+                if (j == pattern.Length) return i;
+            }
+            return -1;
         }
 
         /// <summary>

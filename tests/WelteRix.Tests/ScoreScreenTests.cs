@@ -175,6 +175,13 @@ namespace WelteRix.Tests
             Assert.Contains("/Count 2\n", pdf);
             Assert.Equal(2, Regex.Matches(pdf, "/Type /Page\n/MediaBox\\[0 0 1480 1914\\]").Count);
             Assert.Equal(2, Regex.Matches(pdf, "/Subtype /Image\n/Width 1480\n/Height 1914\n").Count);
+            // The cross-reference table gives where each object starts, and startxref where the table starts.
+            int xref = int.Parse(Regex.Match(pdf, "startxref\n(\\d+)").Groups[1].Value);
+            Assert.StartsWith("xref\n0 10\n", pdf.Substring(xref));
+            MatchCollection entries = Regex.Matches(pdf.Substring(xref), "(\\d{10}) 00000 n \n");
+            Assert.Equal(9, entries.Count);
+            for (int i = 0; i < entries.Count; i++)
+                Assert.StartsWith((i + 1) + " 0 obj\n", pdf.Substring(int.Parse(entries[i].Groups[1].Value)));
         }
     }
 }
