@@ -123,14 +123,14 @@ namespace WelteRix
                 {
                     for (int i = 0; i < headerInstruments.midiinstrument.Length; i++)
                     {
-                        // This copies the loop variable so each tap command captures its own
-                        // position. Without it, every lambda would see the final value of i.
-                        int index = i;
+                        // This takes the position the button will have among the children, so
+                        // each tap command captures its own button position.
+                        int index = lyPercussions0.Children.Count;
                         midiinstrument midiInstrument = headerInstruments.midiinstrument[i];
 
                         // Only instruments on MIDI channel 10, the General MIDI percussion
-                        // channel, get a button. This means index can skip values, so the child
-                        // position and i may differ when non-percussion instruments come between.
+                        // channel, get a button. The child position and i may differ when
+                        // non-percussion instruments come between.
                         if (midiInstrument.midichannel != null && midiInstrument.midichannel.Equals("10"))
                         {
                             int midiId = 0;
@@ -258,7 +258,7 @@ namespace WelteRix
 
             // A negative correction means it has not been computed yet. It is set once, from the
             // first paint with a measured height, as pixel height over layout height.
-            if (musicalInstrumentsView.getZoomCorrection() < 0 && instrumentsView1.Height >= 0)
+            if (musicalInstrumentsView.getZoomCorrection() < 0 && instrumentsView1.Height > 0)
             {
                 musicalInstrumentsView.setZoomCorrection(info.Height / (float)instrumentsView1.Height);
             }
@@ -494,10 +494,10 @@ namespace WelteRix
         private void StartPlayBack()
         {
             if (!playing) {
+                playing = true;
                 playScore(); //Play Score         
 
                 stkLayout0.IsVisible = false;
-                playing = true;
 
                 // The open submenu is remembered and all submenus are closed while playing.
                 // StopPlayBack reopens the remembered one.
@@ -553,6 +553,11 @@ namespace WelteRix
                 // played. The caller does not await this async void method, so StartPlayBack marks
                 // playing at once.
                 await loadInstrumentsInMemory();
+
+                if (!playing)
+                {
+                    return;
+                }
             }
 
             MusicXMLMidiConversor midiConversor = new MusicXMLMidiConversor();
