@@ -732,7 +732,7 @@ namespace WelteRix
                 okBtn.Clicked += (sender, args) =>
                 {
 
-                    changeMeasureDuration((string)pickerBeat.SelectedItem,(string) pickerBeatType.SelectedItem, cursorPosition.IndexMeasure);
+                    changeMeasureDuration((string)pickerBeat.SelectedItem ?? beats,(string) pickerBeatType.SelectedItem ?? beatType, cursorPosition.IndexMeasure);
 
                 };
 
