@@ -33,8 +33,8 @@ namespace WelteRix
 					// their values can be read afterwards.
 					removeLoopAlert ();
 					loopActivated = checkbox.Checked.Value;
-					loopStart = Convert.ToInt32 (txtInputStart.Text);
-					loopEnd = Convert.ToInt32 (txtInputEnd.Text);
+					loopStart = int.TryParse (txtInputStart.Text, out var parsedStart) ? parsedStart : loopStart;
+					loopEnd = int.TryParse (txtInputEnd.Text, out var parsedEnd) ? parsedEnd : loopEnd;
 					onLoopDialogClosed (loopActivated, loopStart, loopEnd);
 				};
 				var btnCancel = new Button { Text = translateExt.transltR ("Cancel"), WidthRequest = 100, BackgroundColor = BUTTONS_COLOR, TextColor = Color.White, Padding = new Thickness (15, 8, 15, 8) };

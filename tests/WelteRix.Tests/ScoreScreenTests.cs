@@ -74,6 +74,11 @@ namespace WelteRix.Tests
         public void PlaySoundsTheScoreAndTheScreenReturnsToStoppedAtItsEnd()
         {
             openFromFolder("two-parts.musicxml", testScore);
+            // The loop dialog left with its start field cleared keeps the start that it had.
+            Phone.Tap("playButtonOptions");
+            Phone.Tap("btnLoop");
+            Phone.Type("1", "");
+            Phone.Tap("Ok");
             Phone.Tap("btnPlayBack");
             // The transport buttons hide while playing.
             Assert.DoesNotContain("btnPlayBack", Phone.Screen());
