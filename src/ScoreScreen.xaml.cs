@@ -224,16 +224,12 @@ public partial class ScoreScreen : ContentPage, environmentModels.ScoreUI
         sliderZoom.Minimum = (int)(scoreViewer.getMINIMUN_ZOOM_LEVEL() * 100);
         sliderZoom.Maximum = (int)(scoreViewer.getMAXIMUN_ZOOM_LEVEL() * 100);
 
-        // The timer fires every 1/60 s, about 16.7 ms, and returning true keeps it repeating with
-        // no stop condition. Device.StartTimer runs its callback on the main thread, so the first
-        // tick comes only after this constructor returns. That matters because instrumentsView1 is
-        // assigned further down.
-        Xamarin.Forms.Device.StartTimer(TimeSpan.FromSeconds(1f / 60f), () =>
-        {
-            instrumentsView1.InvalidateSurface();
-            canvasView.InvalidateSurface();
-            return true;
-        });
+        // The timer fires every 1/60 s, about 16.7 ms, while the page is shown. It starts when the
+        // page appears and stops when it disappears. Device.StartTimer runs its callback on the
+        // main thread, so the first tick comes only after this constructor returns. That matters
+        // because instrumentsView1 is assigned further down.
+        Appearing += (sender, e) => startRedrawTimer();
+        Disappearing += (sender, e) => redrawTimerId++;
 
         // The PELRIRA edition rebuilds parts of the screen after the viewer and timer are set up, but
         // before the file fields and editor buttons are assigned.
@@ -1748,6 +1744,23 @@ public partial class ScoreScreen : ContentPage, environmentModels.ScoreUI
         });
 
 
+    }
+
+    int redrawTimerId = 0;
+
+    private void startRedrawTimer()
+    {
+        int timerId = ++redrawTimerId;
+        Xamarin.Forms.Device.StartTimer(TimeSpan.FromSeconds(1f / 60f), () =>
+        {
+            if (timerId != redrawTimerId)
+            {
+                return false;
+            }
+            instrumentsView1.InvalidateSurface();
+            canvasView.InvalidateSurface();
+            return true;
+        });
     }
 
     src.OrientationManager orientationManager = new src.OrientationManager();
