@@ -1563,11 +1563,11 @@ namespace WelteRix
                 // keyFifthsStart is the reference point for measuring the interval in
                 // transposeTrack.
                 keyFifthsStart = keyToTranspose.getFifthsInt();
-                // Maps fifths to picker index as 7 - fifths. For example, 0 fifths gives index 7
-                // and 2 fifths gives index 5. transposeTrack reverses this with fifths = 7 -
-                // index, so the two formulas must stay inverse. Valid fifths run from -7 to 7,
+                // Maps fifths to picker index as fifths + 7. For example, 0 fifths gives index 7
+                // and 2 fifths gives index 9. transposeTrack reverses this with fifths = index -
+                // 7, so the two formulas must stay inverse. Valid fifths run from -7 to 7,
                 // matching the 15 items.
-                int keyPosition = -keyToTranspose.getFifthsInt() + 7;
+                int keyPosition = keyToTranspose.getFifthsInt() + 7;
 
                 Label labelTranspose = new Label()
                 {
@@ -1847,8 +1847,8 @@ namespace WelteRix
         /// </summary>
         void transposeTrack(int selectedIndex)
         {
-            // Inverse of keyPosition: index 8 gives fifths -1 and index 7 gives 0.
-            key transposedKey = dataWriter.createKey(-selectedIndex + 7, "major");
+            // Inverse of keyPosition: index 8 gives fifths 1 and index 7 gives 0.
+            key transposedKey = dataWriter.createKey(selectedIndex - 7, "major");
 
             int transposedNotesFifths = transposedKey.getFifthsInt();
             int semitonesToTranspose = dataWriter.getSemitonesToTranspose(keyFifthsStart, transposedNotesFifths);

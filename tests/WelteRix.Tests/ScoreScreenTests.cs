@@ -157,6 +157,26 @@ namespace WelteRix.Tests
         }
 
         [Fact]
+        public void TheMixerTransposesAPartToTheChosenKey()
+        {
+            openFromFolder("two-parts.musicxml", testScore);
+            string file = Path.Combine(workspace, "two-parts.musicxml");
+            asEditor(() =>
+            {
+                Phone.Tap("mixerButton");
+                Phone.Tap("transpose_mixer.png");
+                Phone.Choose("C Major", 9);
+                Assert.Contains("Picker \"D Major\"", Phone.Screen());
+                Phone.Tap("Ok");
+                Phone.Tap("Done");
+                Phone.Tap("imageSaveFile");
+                // Written a tone up, from F major to G major, for an instrument that sounds a tone lower.
+                attributes first = MainScreen.readScore(file, File.ReadAllBytes(file)).part[0].measure[0].Items.OfType<attributes>().First();
+                Assert.Equal("1 -2", first.key[0].getFifthsInt() + " " + first.transpose[0].chromatic);
+            });
+        }
+
+        [Fact]
         public void PdfExportWritesAPagePerScorePage()
         {
             // 250 whole notes: at the PDF's page width 17 measures a line and 10 lines a page, so two pages.
