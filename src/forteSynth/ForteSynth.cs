@@ -30,6 +30,7 @@ namespace WelteRix.forteSynth
         private int indexEv;
         private double durationSinceLastEvent;
         private bool isSynthPlaying;
+        private readonly object synthLock = new object();
 
         public ForteSynth()
         {
@@ -43,10 +44,13 @@ namespace WelteRix.forteSynth
         /// </summary>
         public void playMidiFile(SoundfontManager sounfontManager,MIDIFile midiToPlay)
         {
-            this.sounfontManagerIntialize = sounfontManager;
-            this.midiFileIntialize = midiToPlay;
-            this.sounfontManager = null;
-            this.currentPosition = 0;
+            lock (synthLock)
+            {
+                this.sounfontManagerIntialize = sounfontManager;
+                this.midiFileIntialize = midiToPlay;
+                this.sounfontManager = null;
+                this.currentPosition = 0;
+            }
             isSynthPlaying = true;
             MIDIAudioBufferWriter.nStart();
         }
@@ -127,9 +131,9 @@ namespace WelteRix.forteSynth
         /// </summary>
         void processMidiEvents()
         {
-            // Once every event has run, this clears all notes, empties the list and stops output.
+            // Once every event has run during playback, this clears all notes, empties the list and stops output.
             // The Count > 0 check stops this firing before any events are loaded.
-            if (indexEv >= mIDIEventChannels.Count && mIDIEventChannels.Count > 0)
+            if (indexEv >= mIDIEventChannels.Count && mIDIEventChannels.Count > 0 && isSynthPlaying)
             {
                 isSynthPlaying = false;
                 for (int i = 0; i < sounfontManager.MidiChannels.Count; i++)
@@ -239,6 +243,7 @@ namespace WelteRix.forteSynth
         /// </summary>
         public int readBuffer(byte[] data)
         {
+            lock (synthLock)
             if (sounfontManager != null)
             {
                 processMidiEvents();
@@ -319,7 +324,8 @@ namespace WelteRix.forteSynth
         /// </summary>
         public void stopPlayback()
         {
-            indexEv = mIDIEventChannels.Count;
+            if (mIDIEventChannels != null)
+                indexEv = mIDIEventChannels.Count;
         }
         
     }
