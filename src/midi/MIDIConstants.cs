@@ -22,7 +22,7 @@ namespace WelteRix.midi
 	public const byte MetaEventChannelPrefix = (byte)0x20;
 	public const byte MetaEventEndOfTrack = (byte)0x2F;
 	public const byte MetaEventSetTempo = (byte)0x51;
-	public const byte MetaEventSMPTEOffset = (byte)54;
+	public const byte MetaEventSMPTEOffset = (byte)0x54;
 	public const byte MetaEventTimeSignature = (byte)0x58;
 	public const byte MetaEventKeySignature = (byte)0x59;
 	public const byte MetaEventSequencerSpecific = (byte)0x7f;
@@ -167,7 +167,7 @@ namespace WelteRix.midi
   /// <summary>
   /// Note number of the first entry in MidiPercussionNames.
   /// </summary>
-  public const int firsPercussionInstrument = 28; //0 based index
+  public const int firsPercussionInstrument = 27; //0 based index
 
   public const byte metronomeBeat = 76; //clave hi
   public const byte metronomeBeatAndroidOS = 33;
@@ -503,7 +503,7 @@ namespace WelteRix.midi
 
   /// <summary>
   /// Maps a note to its percussion name. Notes below firsPercussionInstrument, or at or past the
-  /// end of the 61-name list (28..88 valid), return "Undefined".
+  /// end of the 61-name list (27..87 valid), return "Undefined".
   /// </summary>
   public string getPercussionName(int note)
   {
