@@ -119,7 +119,7 @@ namespace WelteRix.midi
         {
             MIDIEventChannel eventChannel = new MIDIEventChannel();
             eventChannel.event1 = event1;
-            eventChannel.deltaTime = new List<byte>(deltaTime);
+            eventChannel.deltaTime = deltaTime == null ? null : new List<byte>(deltaTime);
             eventChannel.parameter1 = parameter1;
             eventChannel.parameter2 = parameter2;
             return eventChannel;

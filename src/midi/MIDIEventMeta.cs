@@ -108,7 +108,7 @@ namespace WelteRix.midi
         {
             MIDIEventMeta eventMeta = new MIDIEventMeta();
             eventMeta.event1 = event1;
-            eventMeta.deltaTime = new List<byte>(deltaTime);
+            eventMeta.deltaTime = deltaTime == null ? null : new List<byte>(deltaTime);
             eventMeta.type = type;
             if (length != null)
             {
