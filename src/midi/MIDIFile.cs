@@ -59,6 +59,11 @@ namespace WelteRix.midi
                 this.timeDivisions = (short)timeDivisions;
                 return;
             }
+            if (timeDivisions is int)
+            {
+                this.timeDivisions = (short)(int)timeDivisions;
+                return;
+            }
             FramesPerSecond frames = (FramesPerSecond)timeDivisions;
             // Sets the top bit to mark SMPTE, e.g. rate 25 and 40 ticks gives (128+25)*256+40; the
             // cast to short makes it negative.
@@ -325,6 +330,10 @@ namespace WelteRix.midi
             for (int i = 0; i < track.Count; i++)
             {
                 int sizeTrack = 0;
+                if (track[i].getEvent().Count == 0)
+                {
+                    track[i].getEvent().Add(getEndOfTrackEvent());
+                }
                 for (int j = 0; j < track[i].getEvent().Count; j++)
                 {
                     // The appended end-of-track is reached by the same loop, since Count grows, so
