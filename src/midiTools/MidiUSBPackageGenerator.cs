@@ -177,9 +177,8 @@ namespace WelteRix.midiTools
         public List<MIDIPackage> getMidiPackages(byte[] bytes, int datos, long durEnviar)
         {
             List<MIDIPackage> packages = new List<MIDIPackage>();
-            // The bound is datos - 1, so a status byte close to the end can still read one byte
-            // past datos.
-            for (int i = 0; i < Math.Min(bytes.Length, datos - 1); i++)
+            // The bound leaves room for the two data bytes, so a message never reads past datos.
+            for (int i = 0; i < Math.Min(bytes.Length, datos) - 2; i++)
             {
                 if (MIDIConstants.isChannelEvent(bytes[i]))
                 {
