@@ -129,7 +129,7 @@ namespace WelteRix.musicxmlUtilities
             formattedtext opusNumber = getCreditType(scorepartwise1, "opus number");
             if (opusNumber != null)
             {
-                composer.Value = composer.Value + "\n" + opusNumber.Value;
+                composer = this.createFormatedText(composer.Value + "\n" + opusNumber.Value);
             }
             return composer;
         }
@@ -1398,8 +1398,7 @@ namespace WelteRix.musicxmlUtilities
                         technical art1 = (technical)item1;
                         foreach (ItemsChoiceType3 itemTypeTemp in art1.ItemsElementName)
                         {
-                            ItemsChoiceType4 itemType4 = (ItemsChoiceType4)itemTypeTemp;
-                            if (itemType4 == itemType)
+                            if (itemTypeTemp.ToString() == itemType.ToString())
                             {
                                 return true;
                             }
@@ -1449,10 +1448,6 @@ namespace WelteRix.musicxmlUtilities
                 // The diatonic count is octave * 7 plus the step index. This is the scale that the
                 // 7 and 14 from getOctaveShiftTrans apply to.
                 int numberNaturalNote1 = MusicXMLConstants.musicXMLPitches.IndexOf(pitch.step);
-                if (!pitch.isAlterNull())
-                {
-                    numberNaturalNote1 += (int)pitch.alter;
-                }
                 int octaveC = Int32.Parse(pitch.octave);
                 return (octaveC * 7 + numberNaturalNote1);
             }
