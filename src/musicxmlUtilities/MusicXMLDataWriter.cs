@@ -95,15 +95,15 @@ namespace WelteRix.musicxmlUtilities
 			if (parenthesis == yesno.yes) {
 				metronome0.parentheses = yesno.yes;
 			}
-			// Each dot adds one empty item after the beat unit and the per-minute value.
+			// Each dot adds one empty item between the beat unit and the per-minute value.
 			metronome0.Items = new object[2 + dots];
 			metronome0.Items[0] = figure;
 			perminute perminute0 = new perminute();
 			// The displayed tempo is truncated to an integer.
 			perminute0.Value = "" + (int)tempo;
-			metronome0.Items[1] = perminute0;
+			metronome0.Items[1 + dots] = perminute0;
 			for (int i = 0; i < dots; i++) {
-				metronome0.Items[2 + i] = new empty();
+				metronome0.Items[1 + i] = new empty();
 			}
 			return metronome0;
 		}
@@ -1026,8 +1026,12 @@ namespace WelteRix.musicxmlUtilities
 			articulations1.ItemsElementName[0] = ItemsChoiceType4.staccato;
 			notations1.Items = new object[1];
 			notations1.Items[0] = articulations1;
-			note1.notations = new notations[1];
-			note1.notations[0] = notations1;
+			List<notations> notationsList = new List<notations>();
+			if (note1.notations != null) {
+				notationsList = new List<notations>(note1.notations);
+			}
+			notationsList.Add(notations1);
+			note1.notations = notationsList.ToArray();
 		}
 		public void addNoteLyrics(note note, string lyrics, bool replace) {
 			if (replace) {
@@ -2359,6 +2363,9 @@ namespace WelteRix.musicxmlUtilities
 			itemsListMe.Add(createBarlineRigth());
 			scorePartwisePart.measure[scorePartwisePart.measure.Length - 1].Items = itemsListMe.ToArray();
 
+			if (scoreViewer.getScore().part == null) {
+				scoreViewer.getScore().part = new scorepartwisePart[0];
+			}
 			List<scorepartwisePart> itemsListPart = new List<scorepartwisePart>(scoreViewer.getScore().part);
 			itemsListPart.Add(scorePartwisePart);
 			scoreViewer.getScore().part = itemsListPart.ToArray();
@@ -2372,11 +2379,12 @@ namespace WelteRix.musicxmlUtilities
 		}
 		/// <summary>
 		/// Looks for the first id "P&lt;n&gt;", with n above the part count, that no part uses yet.
-		/// The null check comes after the first use of score.part.
+		/// When score.part is null, the index is 1.
 		/// </summary>
 		private int getIndexPart(scorepartwise score) {
-			int index = score.part.Length;
+			int index = 1;
 			if (score.part != null) {
+				index = score.part.Length;
 				bool repeatCycle = true;
 				while (repeatCycle) {
 					index++;
@@ -2582,10 +2590,10 @@ namespace WelteRix.musicxmlUtilities
 				}
 			}
 			if (indexOfScorePartPart == 0) {
-				if (scorePartwisePart != null) {
+				if (scorePartwisePart != null && scorepartwisePartList.Count > 0) {
 					List<direction> repeatSymbols = dataReader.getRepeatSymbols(scorePartwisePart);
 					List<barline> endingSymbols = dataReader.getEndings(scorePartwisePart);
-					// This needs at least one part to remain; otherwise index 0 is out of range.
+					// This runs only when at least one part remains.
 					saveDirectionsOnFirstTrack(scorepartwisePartList[0], repeatSymbols);
 					saveDirectionsOnFirstTrack(scorepartwisePartList[0], tempos);
 					saveEndingsOnFirstTrack(scorepartwisePartList[0], endingSymbols);
@@ -2621,8 +2629,8 @@ namespace WelteRix.musicxmlUtilities
 								replaceEndingInformation(barLineFromPrevious, barline);
 							} else {
 								barline barlineClone = (barline)barline.Clone();
-								// The clone goes before the last item, not at the very end.
-								itemsList.Insert(itemsList.Count - 1, barlineClone);
+								// The clone goes at the very end.
+								itemsList.Add(barlineClone);
 							}
 						} else {
 							barline barLineFromPrevious = null;
@@ -3264,14 +3272,14 @@ namespace WelteRix.musicxmlUtilities
 		/// </summary>
 		private transpose getTranspose(int indexInstrument) {
 			//CLARINETE EM Sib
-			if (indexInstrument == 15 || indexInstrument == 16 || indexInstrument == 17 || indexInstrument == 47) {
+			if (indexInstrument == 15 || indexInstrument == 16 || indexInstrument == 17 || indexInstrument == 47 || indexInstrument == 11 || indexInstrument == 45) {
 				transpose transposeEl = new transpose();
 				transposeEl.diatonic = "" + (-1);
 				transposeEl.chromatic = (decimal)(-2);
 				return transposeEl;
 			}
 			//TRUMPA EM FA
-			if (indexInstrument == 38 || indexInstrument == 11 || indexInstrument == 45) {
+			if (indexInstrument == 38) {
 				transpose transposeEl = new transpose();
 				transposeEl.diatonic = "" + (-4);
 				transposeEl.chromatic = (decimal)(-7);
@@ -3331,11 +3339,11 @@ namespace WelteRix.musicxmlUtilities
 				if (dot >= smaller) {
 					if (dots >= 1 && newMin + dot <= duration) {
 						newMin = newMin + dot;
-					}
-					if (dots >= 2) {
-						dot = dot / 2;
-						if (newMin + dot <= duration) {
-							newMin = newMin + dot;
+						if (dots >= 2) {
+							dot = dot / 2;
+							if (newMin + dot <= duration) {
+								newMin = newMin + dot;
+							}
 						}
 					}
 				}
