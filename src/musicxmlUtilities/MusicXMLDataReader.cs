@@ -402,9 +402,10 @@ namespace WelteRix.musicxmlUtilities
                         perminute pMinute = (perminute)item;
                         if (pMinute.Value != null)
                         {
-                            // Double.Parse follows the current culture, and the (int) cast below
-                            // truncates, so 120.7 is shown as 120.
-                            tempoVal = Double.Parse(pMinute.Value);
+                            // Double.Parse reads the value with the invariant culture, as MusicXML
+                            // writes decimals with a point, and the (int) cast below truncates, so
+                            // 120.7 is shown as 120.
+                            tempoVal = Double.Parse(pMinute.Value, System.Globalization.CultureInfo.InvariantCulture);
                         }
                     }
                     if (item.GetType() == typeof(notetypevalue))

@@ -574,11 +574,10 @@ namespace WelteRix.musicxmlUtilities
                                                                         perminute perMinute = (perminute)metronomeItem;
                                                                         if (perMinute.Value != null)
                                                                         {
-                                                                            // Double.Parse uses the current culture and throws
-                                                                            // on text it cannot read, such as a per-minute value
-                                                                            // with a decimal comma in a culture that expects a
-                                                                            // point.
-                                                                            tempoPerMinute = Double.Parse(perMinute.Value);
+                                                                            // Double.Parse reads the value with the invariant
+                                                                            // culture, as MusicXML writes decimals with a point,
+                                                                            // and throws on text it cannot read.
+                                                                            tempoPerMinute = Double.Parse(perMinute.Value, System.Globalization.CultureInfo.InvariantCulture);
                                                                         }
                                                                     }
                                                                     if (metronomeItem.GetType() == typeof(notetypevalue))
@@ -1043,6 +1042,7 @@ namespace WelteRix.musicxmlUtilities
                         if (current.Items != null)
                         {
                             List<Object> items = new List<object>(current.Items);
+                            int removed = 0;
                             double durAcumulada = 0;
                             for (int k = 0; k < current.Items.Length; k++)
                             {
@@ -1080,11 +1080,11 @@ namespace WelteRix.musicxmlUtilities
                                         direction.sound.measureN = j;
                                         if (i > 0)
                                         {
-                                            // Removes the item from the copy. The k++ skips the
-                                            // next original item, whose index in the copy has
-                                            // moved down to k.
-                                            items.RemoveAt(k);
-                                            k++;
+                                            // Removes the item from the copy. removed counts how
+                                            // far the copy's indexes have moved down from the
+                                            // original ones.
+                                            items.RemoveAt(k - removed);
+                                            removed++;
                                         }
                                         else
                                         {
@@ -1100,16 +1100,16 @@ namespace WelteRix.musicxmlUtilities
                                         direction dir = new direction();
                                         dir.sound = sound;
                                         sound.measureN = j;
-                                        items.RemoveAt(k);
+                                        items.RemoveAt(k - removed);
                                         // The wrapper direction takes the sound's place in the
                                         // copy, so the item count is unchanged before the removal
                                         // below.
-                                        items.Insert(k, dir);
+                                        items.Insert(k - removed, dir);
 
                                         if (i > 0)
                                         {
-                                            items.RemoveAt(k);
-                                            k++;
+                                            items.RemoveAt(k - removed);
+                                            removed++;
                                         }
                                         else
                                         {
@@ -2323,7 +2323,7 @@ namespace WelteRix.musicxmlUtilities
                                     lyrics.AddRange(curNote.lyric);
                                     curChordNote.lyric = lyrics.ToArray();
                                     curNote.lyric = null;
-                                    orderLyrics(curNote);
+                                    orderLyrics(curChordNote);
                                     calculateLyricsPos(curChordNote.lyric, (double)curChordNote.defaultx, lyricsDesp);
                                     deleteRepeatedLyrics(curChordNote);
                                 }

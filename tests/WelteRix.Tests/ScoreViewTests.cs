@@ -70,6 +70,14 @@ namespace WelteRix.Tests
             note rest = (note)measure.Items[1];
             float xRest = measure.X + (float)rest.defaultx, yRest = measure.Y + measure.Ystaffs[0] - (float)rest.defaulty;
             Assert.True(ink(bitmap, xRest - 5, yRest - 25, xRest + 25, yRest + 5) > ink(bitmap, xRest - 65, yRest - 25, xRest - 35, yRest + 5) + 60);
+
+            // A verse on the chord's second note joins the first note's verses, in their order.
+            string chordLyric = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "two-parts.musicxml")).Replace("<octave>5</octave></pitch>\n        <duration>2</duration><voice>1</voice><type>quarter</type>",
+                "<octave>5</octave></pitch>\n        <duration>2</duration><voice>1</voice><type>quarter</type><lyric number=\"2\"><text>Lo</text></lyric>");
+            score = MainScreen.readScore("two-parts.musicxml", System.Text.Encoding.UTF8.GetBytes(chordLyric));
+            viewer.setScore(score);
+            viewer.runFrame(true);
+            Assert.Equal("1La 2Lo", string.Join(" ", score.part[0].measure[0].Items.OfType<note>().First().lyric.Select(l => l.getNumberInt() + l.getText())));
         }
         /// <summary>
         /// The test score on a ScoreScreen on top of the started app, laid out at the screen's size, with its
