@@ -40,6 +40,7 @@ namespace WelteRix.plaform
         private int width, height;
         private int pageWidth, pageHeight;
         private SKBitmap bitmapScorePage;
+        private SKCanvas pageCanvas;
         private SKColor cursorColor = SKColors.Green;
         PELRIRAInterfaceBuilder pelriraInterfaceBuilder = new PELRIRAInterfaceBuilder();
         public DrawPerformerPlatforms(Stream midisoftFont, Stream robotoFont, Stream robotoFontBold, Stream robotoFontItalic, Stream robotoFontItalicBold, Stream simsunFont)
@@ -283,12 +284,17 @@ namespace WelteRix.plaform
                     height = 0;
 
                 }
+                pageCanvas?.Dispose();
+                bitmapScorePage?.Dispose();
                 bitmapScorePage = new SKBitmap(pageWidth, pageHeight, false);
                 SKCanvas canvasAux = new SKCanvas(bitmapScorePage);
+                pageCanvas = canvasAux;
 
-                SKPaint paint = new SKPaint();
-                paint.Color = SKColors.White;
-                canvasAux.DrawRect(0, 0, pageWidth, pageHeight, paint);
+                using (SKPaint paint = new SKPaint())
+                {
+                    paint.Color = SKColors.White;
+                    canvasAux.DrawRect(0, 0, pageWidth, pageHeight, paint);
+                }
                 // Shifts the score up so the content at yStartPage lands at the top of the page
                 // bitmap.
                 canvasAux.Translate(0, -yStartPage);
