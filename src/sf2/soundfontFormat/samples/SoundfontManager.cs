@@ -389,6 +389,12 @@ namespace WelteRix.sf2.soundfontFormat.samples
                                     }
 
                                     sfGenList sfGenListK = null;
+                                    sfGenList sfGenListAttack = null;
+                                    sfGenList sfGenListRelease = null;
+                                    sfGenList sfGenListFilterFc = null;
+                                    sfGenList sfGenListFilterQ = null;
+                                    bool zoneSampleLoaded = false;
+                                    extendedSample = null;
 
                                     int overridingRootKey = -1;
                                     int sampleModesKey = 0;
@@ -480,10 +486,7 @@ namespace WelteRix.sf2.soundfontFormat.samples
                                             }
                                             else
                                             {
-                                                if (!globalAttackLoaded)
-                                                {
-                                                    globalAttack = sfGenList.AmoutType.WAmount;
-                                                }
+                                                sfGenListAttack = sfGenList;
                                             }
                                         }
                                         if (sfGenList.SfGenOper == Generators.releaseVolEnv)
@@ -496,11 +499,16 @@ namespace WelteRix.sf2.soundfontFormat.samples
                                             }
                                             else
                                             {
-                                                if (!globalReleaseLoaded)
-                                                {
-                                                    globalRelease = sfGenList.AmoutType.WAmount;
-                                                }
+                                                sfGenListRelease = sfGenList;
                                             }
+                                        }
+                                        if (sfGenList.SfGenOper == Generators.initialFilterFc)
+                                        {
+                                            sfGenListFilterFc = sfGenList;
+                                        }
+                                        if (sfGenList.SfGenOper == Generators.initialFilterQ)
+                                        {
+                                            sfGenListFilterQ = sfGenList;
                                         }
                                         if (sfGenList.SfGenOper == Generators.initialFilterFc && extendedSample != null)
                                         {
@@ -557,6 +565,23 @@ namespace WelteRix.sf2.soundfontFormat.samples
                                             extendedSample.AttackVolEnv = globalAttack;
                                             extendedSample.ReleaseVolEnv = globalRelease;
                                             extendedSample.LoopType = sampleModesKey;
+                                            if (sfGenListAttack != null)
+                                            {
+                                                extendedSample.AttackVolEnv = sfGenListAttack.AmoutType.WAmount;
+                                            }
+                                            if (sfGenListRelease != null)
+                                            {
+                                                extendedSample.ReleaseVolEnv = sfGenListRelease.AmoutType.WAmount;
+                                            }
+                                            if (sfGenListFilterFc != null)
+                                            {
+                                                extendedSample.InitialFilterFc = sfGenListFilterFc.AmoutType.WAmount;
+                                            }
+                                            if (sfGenListFilterQ != null)
+                                            {
+                                                extendedSample.InitialFilterQ = sfGenListFilterQ.AmoutType.WAmount;
+                                            }
+                                            zoneSampleLoaded = true;
 
                                             //Adaptacion al intervalo del sintetizador
                                             extendedSample.FineTune = fineTune;
@@ -576,6 +601,18 @@ namespace WelteRix.sf2.soundfontFormat.samples
                                             midiInstrument.Samples.Add(extendedSample);
                                             fineTune = 0;
                                             coarseTune = 0;
+                                        }
+                                    }
+
+                                    if (!zoneSampleLoaded)
+                                    {
+                                        if (sfGenListAttack != null && !globalAttackLoaded)
+                                        {
+                                            globalAttack = sfGenListAttack.AmoutType.WAmount;
+                                        }
+                                        if (sfGenListRelease != null && !globalReleaseLoaded)
+                                        {
+                                            globalRelease = sfGenListRelease.AmoutType.WAmount;
                                         }
                                     }
                                 }
