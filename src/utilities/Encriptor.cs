@@ -17,7 +17,11 @@ namespace WelteRix.utilities
 
 
                 // Encrypt the bytes to an array of bytes.
-                return AesEncryptToBytes(file, myAes.Key, myAes.IV);
+                byte[] encrypted = AesEncryptToBytes(file, myAes.Key, myAes.IV);
+                byte[] result = new byte[myAes.IV.Length + encrypted.Length];
+                Buffer.BlockCopy(myAes.IV, 0, result, 0, myAes.IV.Length);
+                Buffer.BlockCopy(encrypted, 0, result, myAes.IV.Length, encrypted.Length);
+                return result;
 
             }
         }
@@ -29,11 +33,14 @@ namespace WelteRix.utilities
             using (Aes myAes = Aes.Create())
             {
                 myAes.Key = getKey(useUserDataForKey, userName);
-                myAes.Mode = CipherMode.ECB;
+                myAes.Mode = CipherMode.CBC;
                 myAes.Padding = PaddingMode.PKCS7;
                 myAes.BlockSize = 128;
+                byte[] iv = new byte[myAes.BlockSize / 8];
+                Array.Copy(file, 0, iv, 0, iv.Length);
+                myAes.IV = iv;
                 // Decrypt the file array of bytes.
-                using (System.IO.MemoryStream msDecrypt = new System.IO.MemoryStream(file))
+                using (System.IO.MemoryStream msDecrypt = new System.IO.MemoryStream(file, iv.Length, file.Length - iv.Length))
                 {
 
 
@@ -42,7 +49,11 @@ namespace WelteRix.utilities
                         using (CryptoStream csDecrypt = new CryptoStream(msDecrypt, decryptor, CryptoStreamMode.Read))
                         {
                             // Read the decrypted bytes from the decrypting stream and place them in the array.
-                            csDecrypt.Read(decryptedFile, 0, decryptedFile.Length);
+                            using (MemoryStream msPlain = new MemoryStream())
+                            {
+                                csDecrypt.CopyTo(msPlain);
+                                decryptedFile = msPlain.ToArray();
+                            }
                             return decryptedFile;
                         }
                     }
