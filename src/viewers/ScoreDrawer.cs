@@ -1271,7 +1271,7 @@ namespace WelteRix.viewers
             {
                 foreach (key key1 in attributes.key)
                 {
-                    int indexStaff = int.Parse(key1.number) - 1;
+                    int indexStaff = key1.getNumberInt() - 1;
                     float yStaff = (float)measure.Ystaffs[indexStaff];
                     drawKeySignature(part, key1, measureX, measureY + yStaff);
                 }
