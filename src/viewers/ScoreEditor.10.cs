@@ -197,7 +197,7 @@ namespace WelteRix.viewers
                                 // In the cursor's measure, only items up to and including the
                                 // cursor's start note are scanned. A shift placed later in the bar
                                 // must not affect the touched pitch.
-                                numberNotes = (cursorPosition.VoicePositions[voiceIndex].StartIndexNote + 1);
+                                numberNotes = Math.Min(cursorPosition.VoicePositions[voiceIndex].StartIndexNote + 1, measureData.Items.Length);
                             }
                         }
 
@@ -803,12 +803,12 @@ namespace WelteRix.viewers
                                 noteData.Add(noteRest);
                             }
 
-                            // If rests cannot cover the whole gap, a forward with the full gap
+                            // If rests cannot cover the whole gap, a forward with the remaining
                             // length is added as well.
                             if (durationAuxiliar > 0)
                             {
                                 forward forward = new forward();
-                                forward.duration = residualDurationInstant;
+                                forward.duration = durationAuxiliar;
                                 noteData.Add(forward);
                             }
 
