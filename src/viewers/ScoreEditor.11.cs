@@ -35,9 +35,9 @@ namespace WelteRix.viewers
                         dataWriter.setDuration(note0, durInstant, undoRedoActionsCache);
                         dataWriter.fillMusicXMLNoteType(note0, 480, undoRedoActionsCache);
 
-                        dataWriter.AddNoteTie(note0, startstopcontinue.start, undoRedoActionsCache);
-
                         note note1 = (note)note0.Copy();
+
+                        dataWriter.AddNoteTie(note0, startstopcontinue.start, undoRedoActionsCache);
                         dataWriter.setDuration(note1, durResidual, undoRedoActionsCache);
                         dataWriter.fillMusicXMLNoteType(note1, 480, undoRedoActionsCache);
                         dataWriter.AddNoteTie(note1, startstopcontinue.stop, undoRedoActionsCache);
@@ -309,7 +309,7 @@ namespace WelteRix.viewers
                                     // like plain notes.
                                     if (curMusicDataStart < timeDuration)
                                     {
-                                        deleteTupletIfExcedMeasure(tupletStart, curMeasureItemsDividedByVoices[index], indexInstant, timeDuration, curMusicDataStart);
+                                        deleteTupletIfExcedMeasure(tupletStart, curMeasureItemsDividedByVoices[index], indexInstant, timeDuration, curMusicDataStart + (note0.getDuration() ?? 0));
                                     }
                                 }
                                 if (note0.getDuration().HasValue)
@@ -600,6 +600,10 @@ namespace WelteRix.viewers
                                 prevRest = curRest;
                             }
                         }
+                        else
+                        {
+                            prevRest = null;
+                        }
                     }
                 }
             }
@@ -885,7 +889,7 @@ namespace WelteRix.viewers
                             // is also shifted by the difference between this voice's first start
                             // and the next voice's first start. A positive result is written as a
                             // backup, a negative one as a forward.
-                            decimal diff = curStart - measureItemsDividedByVoicesForNextMeasure[index + 1][0].StartDuration;
+                            decimal diff = curStart - curVoiceStaff[0].StartDuration;
                             decimal forPrev = curStopDuration + diff;
                             if (forPrev > 0)
                             {
