@@ -229,7 +229,7 @@ namespace WelteRix.viewers
                         dataWriter.calculateDiatonic(transposeAlter,undoRedoActionsCache);
 
                         //Limpar transpose se for 0
-                        if (transposeAlter.chromatic == 0)
+                        if (transposeAlter.chromatic == 0 && attributesAlterTranspose != null)
                         {
                             attributesAlterTranspose.Edit("transpose", null,undoRedoActionsCache);
                         }
