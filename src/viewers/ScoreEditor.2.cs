@@ -586,8 +586,8 @@ namespace WelteRix.viewers
             }
             // measureEnd is exclusive. It advances to one past each following measure until the
             // next system start, so a lone-measure system gives measureStart = measureEnd - 1.
-            int measureEnd = cursorPosition.IndexMeasure;
-            for (int i = measureEnd + 1; i < part1.measure.Length; i++)
+            int measureEnd = cursorPosition.IndexMeasure + 1;
+            for (int i = measureEnd; i < part1.measure.Length; i++)
             {
                 scorepartwisePartMeasure mm = part1.measure[i];
                 if (mm.NewLine)
@@ -619,7 +619,7 @@ namespace WelteRix.viewers
                                 // The hit box is 70 units wide from the metronome's x and 20 units
                                 // tall above its y. A metronome without defaultx or defaulty would
                                 // throw here.
-                                if (changeCurPosXSaved >= measure1.X + (float)metro.defaultx.Value && changeCurPosXSaved < measure1.X + (float)metro.defaultx.Value + 70)
+                                if (metro != null && changeCurPosXSaved >= measure1.X + (float)metro.defaultx.Value && changeCurPosXSaved < measure1.X + (float)metro.defaultx.Value + 70)
                                 {
                                     if (changeCurPosYSaved >= measure1.Y - (float)metro.defaulty.Value - 20 && changeCurPosYSaved < measure1.Y - (float)metro.defaulty.Value)
                                     {
@@ -688,9 +688,8 @@ namespace WelteRix.viewers
                 direction d = (direction)item;
                 if (d.sound != null)
                 {
-                    // The sound is cleared by direct assignment and not through Edit, so undo does
-                    // not record this change.
-                    d.sound = null;
+                    // The sound is cleared through Edit, so undo records this change.
+                    d.Edit("sound", null, undoRedoActionsCache);
 
                     if (d.directiontype != null)
                     {
