@@ -585,7 +585,7 @@ namespace WelteRix.viewers {
             if (parts.Count > 0) {
                 scorepartwisePart part = parts[0];
                 int indexMeasureStart = cursorPosition.IndexMeasure;
-                int indexMeasureEnd = cursorPosition.IndexMeasure;
+                int indexMeasureEnd = part.measure.Length;
                 for (int i = cursorPosition.IndexMeasure; i >= 0; i--) {
                     scorepartwisePartMeasure measure = part.measure[i];
                     if (measure.NewLine == true) {
@@ -943,7 +943,7 @@ namespace WelteRix.viewers {
             }
 
             // Removal runs when the choice maps to no ornament and is not an arpeggio.
-            if (notationToAdd == null && ornamentsSelected >= 0) { //removing
+            if (notationToAdd == null && ornamentsSelected >= 0 && (ornamentsSelected < 20 || ornamentsSelected > 22)) { //removing
                 deleteOrnamentsByPosition(cursorPosition);
             }
 
@@ -958,7 +958,7 @@ namespace WelteRix.viewers {
             if (parts.Count > 0) {
                 scorepartwisePart part = parts[0];
                 int indexMeasureStart = cursorPosition.IndexMeasure;
-                int indexMeasureEnd = cursorPosition.IndexMeasure;
+                int indexMeasureEnd = part.measure.Length;
                 for (int i = cursorPosition.IndexMeasure; i >= 0; i--) {
                     scorepartwisePartMeasure measure = part.measure[i];
                     if (measure.NewLine == true) {
