@@ -147,7 +147,9 @@ namespace WelteRix.viewers{
                                         // Items and ItemsElementName are parallel arrays, so both
                                         // are trimmed at the same index to keep each item paired
                                         // with its element name.
-                                        ornamentContextItemsElementName.RemoveAt(k);
+                                        if(k < ornamentContextItemsElementName.Count){
+                                            ornamentContextItemsElementName.RemoveAt(k);
+                                        }
                                         k--;
                                         setOrnamentNote = true;
                                         isAccidental = true;
