@@ -147,11 +147,6 @@ namespace WelteRix.viewers
 
                                 List<Object> measureItems2 = new List<Object>(toMeasure.Items);
                                 measureItems2.Insert(measureItems2.Count - 1, barlineItemStop);
-                                // This assignment writes the same array that the next Edit call
-                                // records. The value Edit keeps for undo may therefore already be
-                                // the new one.
-                                toMeasure.Items = measureItems2.ToArray();
-
                                 toMeasure.Edit("Items", measureItems2.ToArray(), undoRedoActionsCache);
                             }
                         }
@@ -926,8 +921,7 @@ namespace WelteRix.viewers
                         }
                         // MeasureExtraData holds wedges drawn in this measure but stored
                         // elsewhere. When one is hit, earlier measures are searched for the first
-                        // direction with the same wedge number, and that one is removed. This
-                        // matching uses the number alone, not the staff.
+                        // direction with the same wedge number and staff, and that one is removed.
                         if (measure.MeasureExtraData != null)
                         {
                             foreach (Object measureExtraData in measure.MeasureExtraData)
@@ -963,7 +957,7 @@ namespace WelteRix.viewers
                                                         List<wedge> wedgesNext = dataReader.getWedge(directionItemNext);
                                                         foreach (wedge wNext in wedgesNext)
                                                         {
-                                                            if (wNext.getNumberInt() == w.getNumberInt())
+                                                            if (wNext.getNumberInt() == w.getNumberInt() && directionItemNext.getStaffN() == directionItem.getStaffN())
                                                             {
                                                                 CursorPosition cursorPositionToRemove = new CursorPosition();
                                                                 cursorPositionToRemove.IndexTrack = t;
