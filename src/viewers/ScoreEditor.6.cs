@@ -117,8 +117,12 @@ namespace WelteRix.viewers
 						// so the tapped direction's index is looked up again before removing the
 						// tapped wedge. If it was itself removed, IndexOf gives -1.
 						List<Object> itemsList0 = new List<Object>(curMeasure.Items);
-						index = itemsList0.IndexOf(curMeasureItem0);
-						removeWedge(index, itemsList0, curMeasure, number, wedge0.type);
+						int indexNow = itemsList0.IndexOf(curMeasureItem0);
+						if (indexNow >= 0)
+						{
+							index = indexNow;
+							removeWedge(index, itemsList0, curMeasure, number, wedge0.type);
+						}
 					}
 				}
 			}
@@ -706,7 +710,7 @@ namespace WelteRix.viewers
 							Object item0 = itemsList[it];
 							if (item0.GetType() == typeof(tuplet))
 							{
-								tuplet tuplet0 = (tuplet)notat.Items[it];
+								tuplet tuplet0 = (tuplet)item0;
 								itemsList.RemoveAt(it);
 								it--;
 								type = tuplet0.type;
@@ -908,7 +912,14 @@ namespace WelteRix.viewers
                                     // Each note is transposed before the stop check, so the note
                                     // at the stop position is transposed as well.
                                     transposeNote(itemsList[it], octaveIncrease, staff);
+                                    int countBefore = itemsList.Count;
                                     removeOctave(it, itemsList, meas, number, updownstopcontinue.@continue);
+                                    if (itemsList.Count < countBefore)
+                                    {
+                                        // The emptied continue was removed and the next item took its place.
+                                        it--;
+                                        continue;
+                                    }
                                     founded = removeOctave(it, itemsList, meas, number, updownstopcontinue.stop);
                                     if (founded)
                                     {
@@ -927,7 +938,8 @@ namespace WelteRix.viewers
 						if (octaveshift0.type == updownstopcontinue.stop)
 						{
 							//search for the begining
-							for (int im = cursorPosition.IndexMeasure; im >= 0; im--)
+							bool startFound = false;
+							for (int im = cursorPosition.IndexMeasure; im >= 0 && !startFound; im--)
 							{
 								scorepartwisePartMeasure meas = scoreViewer.getScore().part[cursorPosition.IndexTrack].measure[im];
 								List<Object> itemsList = new List<object>(meas.Items);
@@ -936,7 +948,7 @@ namespace WelteRix.viewers
 								{
 									it = index;
 								}
-								for (; it >= 0; it--)
+								for (; it >= 0 && !startFound; it--)
 								{
 									if (itemsList[it].GetType() == typeof(direction))
 									{
@@ -949,6 +961,7 @@ namespace WelteRix.viewers
 												if (octaveshift1.type == updownstopcontinue.up ||  octaveshift1.type == updownstopcontinue.down)
 												{
 													octaveIncrease = getOctaveIncrease(octaveshift1);
+													startFound = true;
 													break;
 												}
 											}
@@ -997,8 +1010,12 @@ namespace WelteRix.viewers
 						// Index is recomputed, as with wedges, because removals may have shifted
 						// items.
 						List<Object> itemsList0 = new List<object>(curMeasure.Items);
-						index = itemsList0.IndexOf(curMeasureItem0);
-						removeOctave(index, itemsList0, curMeasure, number, octaveshift0.type);
+						int indexNow = itemsList0.IndexOf(curMeasureItem0);
+						if (indexNow >= 0)
+						{
+							index = indexNow;
+							removeOctave(index, itemsList0, curMeasure, number, octaveshift0.type);
+						}
 					}
 				}
 			}
@@ -1061,8 +1078,8 @@ namespace WelteRix.viewers
 
 		/// <summary>
 		/// Octave-shift version of removeWedge: removes the first matching shift and drops
-		/// directiontypes left with no items. Unlike removeWedge it builds a new list when removing
-		/// an empty direction, so the caller's itemsList keeps its old indexes.
+		/// directiontypes left with no items. Like removeWedge it removes an empty direction from
+		/// the caller's itemsList too, so the caller's later writes see the removal.
 		/// </summary>
 		private bool removeOctave(int it, List<Object> itemsList, scorepartwisePartMeasure curMeasure, int number, updownstopcontinue type)
 		{
@@ -1138,9 +1155,8 @@ namespace WelteRix.viewers
 					{
 						if (dataReader.isEmptyDirection(direction0))  // empty direction
 						{
-							List<Object> itemsList0 = new List<object>(curMeasure.Items);
-							itemsList0.RemoveAt(it);
-							curMeasure.Edit("Items", itemsList0.ToArray(), undoRedoActionsCache);
+							itemsList.RemoveAt(it);
+							curMeasure.Edit("Items", itemsList.ToArray(), undoRedoActionsCache);
 						}
 					}
 				}
