@@ -20,7 +20,7 @@ namespace WelteRix.viewers
 			// Walks forward from indexMeasure; after the first ending found it may turn to walking
 			// backward (increase = -1) to reach the matching start. The loop stops once an ending
 			// pair is closed or when no ending is met in the first measure looked at.
-			for (int i = indexMeasure; i < scorepartwisePartMeasures.Length; i += increase)
+			for (int i = indexMeasure; i >= 0 && i < scorepartwisePartMeasures.Length; i += increase)
 			{
 				scorepartwisePartMeasure curMeasure = scorepartwisePartMeasures[i];
 				if (curMeasure.Items != null)
@@ -589,7 +589,7 @@ namespace WelteRix.viewers
 					for (int i = 0; i < firstObjects.Count; i++)
 					{
 						object curObj2 = firstObjects[i];
-						if (curObj2.GetType() == typeof(direction) || curObj2.GetType() == typeof(sound))
+						if ((curObj2.GetType() == typeof(direction) || curObj2.GetType() == typeof(sound)) && !firstObjectsAtStart.Contains(curObj2))
 						{
 							firstObjects.RemoveAt(i);
 							i--;
