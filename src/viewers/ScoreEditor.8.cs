@@ -51,6 +51,8 @@ namespace WelteRix.viewers {
 				// offset.
 				if (item.GetType() == typeof(backup)) {
 					backup n = (backup)item;
+					durAtBegining += duration;
+					duration = 0;
 					durAtBegining -= n.duration;
 				}
 				if (item.GetType() == typeof(forward)) {
@@ -378,7 +380,7 @@ namespace WelteRix.viewers {
 							}
 						}
 						if (!found) {
-							dataWriter.removeNoteTie(note, startstopcontinue.start, undoRedoActionsCache);
+							dataWriter.removeNoteTie(note, startstopcontinue.stop, undoRedoActionsCache);
 						}
 					}
 					if (startTied != null) {
@@ -974,7 +976,7 @@ namespace WelteRix.viewers {
 
 				if (durAtPos > durAtBegining) {
 					var difference = durAtBegining + difference1 - durAtPos;
-					if (difference > 0 && item.GetType() == typeof(note)) {
+					if (difference > 0 && item.GetType() == typeof(note) && ((note)item).getDuration() != null) {
 						note n = (note)item;
 						decimal diff1 = n.getDuration().Value - difference;
 						decimal newDuration = (decimal)dataWriter.getRoundedDurationWithDots((double)diff1, 480, 4, 1);
@@ -1067,11 +1069,12 @@ namespace WelteRix.viewers {
 		}
 
 		/// <summary>
-		/// Sums normal, non-chord note durations. Backups are ignored, so two voices of equal
-		/// length add up to twice the measure length.
+		/// Sums normal, non-chord note durations, rewinding at backups, and returns the furthest
+		/// position reached, so two voices of equal length count only once.
 		/// </summary>
 		private decimal getItemsDuration(List<object> items) {
 			decimal dur = 0;
+			decimal maxDur = 0;
 			for (int i = 0; i < items.Count; i++) {
 				var item = items[i];
 				if (item.GetType() == typeof(note)) {
@@ -1079,11 +1082,19 @@ namespace WelteRix.viewers {
 					if (dataReader.isNormalNote(n) && !n.hasChord()) {
 						if (n.getDuration() != null) {
 							dur += n.getDuration().Value;
+							maxDur = Math.Max(maxDur, dur);
 						}
 					}
 				}
+				else if (item.GetType() == typeof(backup)) {
+					dur -= ((backup)item).duration;
+				}
+				else if (item.GetType() == typeof(forward)) {
+					dur += ((forward)item).duration;
+					maxDur = Math.Max(maxDur, dur);
+				}
 			}
-			return dur;
+			return maxDur;
 		}
 	}
 }
