@@ -1063,6 +1063,10 @@ namespace WelteRix.viewers
                                         }
                                     }
                                 }
+                                if (curStaffN != -1 && n.getStaffN() != curStaffN)
+                                {
+                                    break;
+                                }
                                 // Stores the original duration of the last note changed; this
                                 // becomes the new rest's duration.
                                 sumDuration = (decimal)n.getDuration();
