@@ -14,12 +14,11 @@ namespace WelteRix.viewers
         /// </summary>
         public void nextLyricSelect()
         {
-            List<scorepartwisePart> showableParts = scoreViewer.getShowableParts();
             cursorPositionStart = getCursorPosition(changeCurPosYSaved);
 
             if (cursorPositionStart != null && noteLyricsSelected != null && measureSelectedLyric != null)
             {
-                scorepartwisePart part = showableParts[cursorPositionStart.IndexTrack];
+                scorepartwisePart part = scoreViewer.getScore().part[cursorPositionStart.IndexTrack];
                 List<scorepartwisePartMeasure> measures = new List<scorepartwisePartMeasure>(part.measure);
 
                 // When no next note exists, the selection stays and the cursor is reset onto the
@@ -82,12 +81,11 @@ namespace WelteRix.viewers
         /// </summary>
         public void previousLyricSelect()
         {
-            List<scorepartwisePart> showableParts = scoreViewer.getShowableParts();
             cursorPositionStart = getCursorPosition(changeCurPosYSaved);
 
             if (cursorPositionStart != null && noteLyricsSelected != null && measureSelectedLyric != null)
             {
-                scorepartwisePart part = showableParts[cursorPositionStart.IndexTrack];
+                scorepartwisePart part = scoreViewer.getScore().part[cursorPositionStart.IndexTrack];
                 List<scorepartwisePartMeasure> measures = new List<scorepartwisePartMeasure>(part.measure);
 
                 int i1 = measures.IndexOf(measureSelectedLyric);
@@ -144,7 +142,7 @@ namespace WelteRix.viewers
             cursorPositionStart = getCursorPosition(changeCurPosYSaved);
             if (cursorPositionStart != null && noteLyricsSelected != null && measureSelectedLyric != null)
             {
-                int trackUp = cursorPositionStart.IndexTrack;
+                int trackUp = showableParts.IndexOf(scoreViewer.getScore().part[cursorPositionStart.IndexTrack]);
                 int staffUp = noteLyricsSelected.getStaffN() - 1;
                 staffUp--;
                 if (staffUp < 0)
@@ -182,7 +180,7 @@ namespace WelteRix.viewers
             cursorPositionStart = getCursorPosition(changeCurPosYSaved);
             if (cursorPositionStart != null && noteLyricsSelected != null && measureSelectedLyric != null)
             {
-                int trackDown = cursorPositionStart.IndexTrack;
+                int trackDown = showableParts.IndexOf(scoreViewer.getScore().part[cursorPositionStart.IndexTrack]);
                 int staffDown = noteLyricsSelected.getStaffN() - 1;
                 staffDown++;
 
@@ -317,12 +315,11 @@ namespace WelteRix.viewers
         /// </summary>
         public void nextNote()
         {
-            List<scorepartwisePart> showableParts = scoreViewer.getShowableParts();
             cursorPositionStart = getCursorPosition();
 
             if (cursorPositionStart != null)
             {
-                scorepartwisePart part = showableParts[cursorPositionStart.IndexTrack];
+                scorepartwisePart part = scoreViewer.getScore().part[cursorPositionStart.IndexTrack];
                 List<scorepartwisePartMeasure> measures = new List<scorepartwisePartMeasure>(part.measure);
                 scorepartwisePartMeasure measure = measures[cursorPositionStart.IndexMeasure];
                 if (cursorPositionStart.VoicePositions.Count > 0)

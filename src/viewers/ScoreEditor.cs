@@ -95,7 +95,7 @@ namespace WelteRix.viewers
             // All editing happens on finger release, and only when a press was recorded earlier.
             // The measure to edit comes from the press position, while some tools use the release
             // position, so a drag can span two measures.
-            if (action == ACTION_UP && cursorPositionDown != null)
+            if (action == ACTION_UP && cursorPositionDown != null && mCurrentPosition != null)
             {
                 scorepartwisePartMeasure measureToEdit = scoreViewer.getScore().part[cursorPositionDown.IndexTrack].measure[cursorPositionDown.IndexMeasure];
                 //Line
@@ -708,7 +708,7 @@ namespace WelteRix.viewers
                                 durAccumulatedInBefore -= noteDuration;
                                 //Create data representation
                                 MusicDataRepresentation musicDataRepresentation = new MusicDataRepresentation();
-                                musicDataRepresentation.StartDuration = durAccumulated;
+                                musicDataRepresentation.StartDuration = musicDataRepresentationBefore.StartDuration + noteDuration;
                                 musicDataRepresentation.MuisicData = new List<object>();
                                 voiceDataRepresentations.Insert(index, musicDataRepresentation);
                                 index++;
@@ -958,7 +958,7 @@ namespace WelteRix.viewers
             {
                 noteLyricsSelected = null;
                 measureSelectedLyric = null;
-                List<scorepartwisePart> parts = scoreViewer.getShowableParts();
+                List<scorepartwisePart> parts = new List<scorepartwisePart>(scoreViewer.getScore().part);
                 scorepartwisePartMeasure measure = parts[cursorPositionStart.IndexTrack].measure[cursorPositionStart.IndexMeasure];
                 if (measure.Items != null)
                 {
