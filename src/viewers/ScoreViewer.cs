@@ -1022,7 +1022,7 @@ namespace WelteRix.viewers
             // eased step and then cleared.
             if (scrollX != -1 || scrollY != -1)
             {
-                performScrollMove(scrollX, scrollY);
+                performScrollMove(scrollX != -1 ? scrollX : (float)drawPerformer.getScrollXPos(), scrollY != -1 ? scrollY : (float)drawPerformer.getScrollYPos());
                 scrollY = -1;
                 scrollX = -1;
             }
@@ -1081,14 +1081,14 @@ namespace WelteRix.viewers
 
         /// <summary>
         /// Sets scroll targets from unzoomed cursor coordinates. Vertically it leaves four
-        /// staff-line gaps above the cursor. Horizontally it is centred using half the view width
-        /// times the zoom, and never goes below 0.
+        /// staff-line gaps above the cursor. Horizontally it is centred using half the view width,
+        /// and never goes below 0.
         /// </summary>
         private void updateVerticalScrollSpeed(float xCursor, float yCursor)
         {
             expectedYScroll =  (float) (yCursor * zoomLevel -
                     (graphicsCalculator.getSEPARATION_LINES_IN_STAFF() * 4));
-            expectedXScroll = (float)(xCursor * zoomLevel  - (drawPerformer.getWidthView() * zoomLevel / 2.0));
+            expectedXScroll = (float)(xCursor * zoomLevel  - (drawPerformer.getWidthView() / 2.0));
             if (expectedXScroll < 0){
                 expectedXScroll = 0;
             }
