@@ -118,9 +118,16 @@ namespace WelteRix.xamarinFormsDrawingSkia
         {
             File file = new File(filePath);
             InputStream stream = new FileInputStream(file);
-            byte[] content = new byte[(int)file.Length()];
-            stream.Read(content);
-            return content;
+            try
+            {
+                byte[] content = new byte[(int)file.Length()];
+                stream.Read(content);
+                return content;
+            }
+            finally
+            {
+                stream.Close();
+            }
         }
 
         /// <summary>

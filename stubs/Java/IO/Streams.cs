@@ -18,6 +18,10 @@ namespace Java.IO
         /// Reads up to buffer.Length bytes; -1 at the end of the stream.
         /// </summary>
         public abstract int Read(byte[] buffer);
+
+        public virtual void Close()
+        {
+        }
     }
 
     public partial class FileInputStream : InputStream
@@ -33,6 +37,11 @@ namespace Java.IO
         {
             int read = stream.Read(buffer, 0, buffer.Length);
             return read == 0 && buffer.Length > 0 ? -1 : read;
+        }
+
+        public override void Close()
+        {
+            stream.Dispose();
         }
 
         /// <summary>
