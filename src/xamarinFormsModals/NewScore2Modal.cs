@@ -82,6 +82,9 @@ namespace WelteRix.xamarinFormsModals
         private float xPrevious = -1;
         private float yPrevious = -1;
 
+        private SKCanvasView redrawView;
+        private int redrawGeneration;
+
         public NewScore2Modal(SoundfontManager soundManager, INavigation navigation, scorepartwise? score,
             List<int> instrumentsSelected, List<PointF> instrumentsSelectedPosition)
         {
@@ -125,12 +128,9 @@ namespace WelteRix.xamarinFormsModals
             lyHorizontal.Children.Add(instrumentsView);
 
             // Redraws about 60 times a second, which drives the easing in
-            // updatePositionInstrumentsSelected. Returning true keeps the timer running.
-            Device.StartTimer(TimeSpan.FromSeconds(1 / 60.0), () =>
-            {
-                instrumentsView.InvalidateSurface();
-                return true;
-            });
+            // updatePositionInstrumentsSelected. The timer runs while the page is shown.
+            redrawView = instrumentsView;
+            startRedrawTimer();
 
             Grid gr = new Grid()
             {
@@ -236,6 +236,32 @@ namespace WelteRix.xamarinFormsModals
             Content = gr2;
 
             BackgroundColor = Color.FromRgb(246, 246, 246);
+        }
+
+        private void startRedrawTimer()
+        {
+            int generation = ++redrawGeneration;
+            Device.StartTimer(TimeSpan.FromSeconds(1 / 60.0), () =>
+            {
+                if (generation != redrawGeneration)
+                {
+                    return false;
+                }
+                redrawView.InvalidateSurface();
+                return true;
+            });
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            startRedrawTimer();
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            redrawGeneration++;
         }
 
         private void instrumentsView_PaintSurface(object sender,
