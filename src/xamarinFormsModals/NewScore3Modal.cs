@@ -373,7 +373,15 @@ namespace WelteRix.xamarinFormsModals
                 if (!nextActionPressed)
                 {
                     nextActionPressed = true;
-                    addMeasureToSheetMusic();
+                    try
+                    {
+                        addMeasureToSheetMusic();
+                    }
+                    catch (Exception ex)
+                    {
+                        await DisplayAlert(translateExt.transltR("Error"), ex.Message, "OK");
+                        return;
+                    }
                     // The current page is captured before the push so that the page removed
                     // afterwards is this one, not the editor.
                     var currentPage = Navigation.NavigationStack.Last();
@@ -474,7 +482,7 @@ namespace WelteRix.xamarinFormsModals
                 }
 
                 // This time object is built from the pickers even when common or cut time is
-                // chosen. It is also the source of the full-measure rest duration below.
+                // chosen. The full-measure rest duration below uses the selected time signature.
                 time time = musicXMLDataWriter.createTime(int.Parse((string)pickerTime1.SelectedItem), int.Parse((string)pickerTime2.SelectedItem));
 
                 for (int partIndex = 0; partIndex < score.part.Length; partIndex++)
@@ -579,7 +587,7 @@ namespace WelteRix.xamarinFormsModals
                         // One full-measure duration is used for every staff's rest and for each
                         // backup. With 4/4 and 480 divisions this would be 4 × 480 = 1920,
                         // assuming the helper multiplies beats by divisions per beat.
-                        decimal duracion = (decimal)musicXMLDataWriter.calculateTimeDuration(time, 480);
+                        decimal duracion = (decimal)musicXMLDataWriter.calculateTimeDuration(selectedTime == 1 ? musicXMLDataWriter.createTimeCommon() : selectedTime == 2 ? musicXMLDataWriter.createTimeCut() : time, 480);
                         for (int clefIndex = 1; clefIndex <= clefs.Count; clefIndex++)
                         {
                             // Worked values: the first clef gives 1, the second gives 5, the third
@@ -619,6 +627,7 @@ namespace WelteRix.xamarinFormsModals
             }
             catch (Exception)
             {
+                throw;
 
             }
         }
