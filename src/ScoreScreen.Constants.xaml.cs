@@ -21,7 +21,7 @@ namespace WelteRix
         public static string ZOOM_KEY = "zoom_key_inst";
         public static string CHORD_KEY = "chord_key";
         /// <summary>
-        /// Fixed channel index the editor opens by default, not derived from the instrument list.
+        /// The index of the editor's submenu; the play options are 0 and the metronome options 1.
         /// </summary>
         public static int EDITOR_INDEX = 2;
     }

@@ -304,7 +304,7 @@ namespace WelteRix
 
 				btnCancel.Clicked += async (sender, args) =>
 				{
-					removeLoadingDialog();
+					removeSaveDialog();
 				};
 
 				StackLayout stackLayout00 = new StackLayout
@@ -358,10 +358,9 @@ namespace WelteRix
         }
 
 		/// <summary>
-		/// Hides the save dialog, not the loading overlay. It assumes showSaveDialog created
-		/// stackLayout02 first.
+		/// Hides the save dialog. It assumes showSaveDialog created stackLayout02 first.
 		/// </summary>
-		private void removeLoadingDialog()
+		private void removeSaveDialog()
         {
 			stackLayout02.IsVisible = false;
         }

@@ -63,9 +63,9 @@ public partial class ScoreScreen : ContentPage, environmentModels.ScoreUI
         Stream arrowPreviousStream = GetEmbeddedResourceStream(thisAssembly, "arrow_previous.png");
         Stream arrowNextStream = GetEmbeddedResourceStream(thisAssembly, "arrow_next.png");
 
-        Stream zoomOutStream = GetEmbeddedResourceStream(thisAssembly, "zoom+.png");
+        Stream zoomPlusStream = GetEmbeddedResourceStream(thisAssembly, "zoom+.png");
 
-        Stream zoomInStream = GetEmbeddedResourceStream(thisAssembly, "zoom-.png");
+        Stream zoomLessStream = GetEmbeddedResourceStream(thisAssembly, "zoom-.png");
 
         Stream chordStream = GetEmbeddedResourceStream(thisAssembly, "chord.png");
 
@@ -73,8 +73,8 @@ public partial class ScoreScreen : ContentPage, environmentModels.ScoreUI
         // streams are handed to MusicalInstrumentsView below.
         if (utilities.Constants.VERSION == utilities.Constants.PELRIRA_VERSION)
         {
-            zoomOutStream = GetEmbeddedResourceStream(thisAssembly, "zoom+_pelrira.png");
-            zoomInStream = GetEmbeddedResourceStream(thisAssembly, "zoom-_pelrira.png");
+            zoomPlusStream = GetEmbeddedResourceStream(thisAssembly, "zoom+_pelrira.png");
+            zoomLessStream = GetEmbeddedResourceStream(thisAssembly, "zoom-_pelrira.png");
         }
 
 
@@ -1706,7 +1706,7 @@ public partial class ScoreScreen : ContentPage, environmentModels.ScoreUI
         // This must follow the FindByName calls for lyInstruments1 and instrumentsView1, because
         // both are passed in. It must also follow the edition check that may swap the zoom
         // streams. The ten image streams go in this exact positional order.
-        musicalInstrumentsView = new xamarinFormsDrawingSkia.MusicalInstrumentsView(guitarStream, bassStream, fluteStream, keyStream, keyBlackStream, arrowPreviousStream, arrowNextStream, zoomOutStream, zoomInStream, chordStream, lyInstruments1, instrumentsView1, scoreViewer);
+        musicalInstrumentsView = new xamarinFormsDrawingSkia.MusicalInstrumentsView(guitarStream, bassStream, fluteStream, keyStream, keyBlackStream, arrowPreviousStream, arrowNextStream, zoomPlusStream, zoomLessStream, chordStream, lyInstruments1, instrumentsView1, scoreViewer);
 
         if (Xamarin.Forms.Application.Current.Properties.ContainsKey(OUTPUT_MODE_KEY))
         {
