@@ -130,7 +130,6 @@ namespace WelteRix.xamarinFormsModals
             // Redraws about 60 times a second, which drives the easing in
             // updatePositionInstrumentsSelected. The timer runs while the page is shown.
             redrawView = instrumentsView;
-            startRedrawTimer();
 
             Grid gr = new Grid()
             {
