@@ -103,23 +103,25 @@ namespace WelteRix
 		}
 
 		/// <summary>
-		/// Registers this page as the current score screen each time it is shown and restores the
-		/// saved orientation.
+		/// Registers this page as the current score screen each time it is shown, restores the
+		/// saved orientation and starts the redraw timer.
 		/// </summary>
 		protected override void OnAppearing()
 		{
 			orientationManager.RestoreLastOrientation();
 			curScoreScreen = this;
+			startRedrawTimer();
 		}
 
 		/// <summary>
 		/// Playback is stopped before the static reference is cleared, so audio does not keep
-		/// running after the page leaves.
+		/// running after the page leaves; the redraw timer stops too.
 		/// </summary>
 		protected override void OnDisappearing()
 		{
 			StopPlayBack();
 			curScoreScreen = null;
+			redrawGeneration++;
 		}
 
 		/// <summary>

@@ -224,14 +224,7 @@ public partial class ScoreScreen : ContentPage, environmentModels.ScoreUI
         sliderZoom.Minimum = (int)(scoreViewer.getMINIMUN_ZOOM_LEVEL() * 100);
         sliderZoom.Maximum = (int)(scoreViewer.getMAXIMUN_ZOOM_LEVEL() * 100);
 
-        // The timer fires every 1/60 s, about 16.7 ms, while the page is shown. It starts when the
-        // page appears and stops when it disappears. Device.StartTimer runs its callback on the
-        // main thread, so the first tick comes only after this constructor returns. That matters
-        // because instrumentsView1 is assigned further down.
-        Appearing += (sender, e) => startRedrawTimer();
-        Disappearing += (sender, e) => redrawTimerId++;
-
-        // The PELRIRA edition rebuilds parts of the screen after the viewer and timer are set up, but
+        // The PELRIRA edition rebuilds parts of the screen after the viewer is set up, but
         // before the file fields and editor buttons are assigned.
         if (utilities.Constants.VERSION == utilities.Constants.PELRIRA_VERSION)
         {
@@ -1746,14 +1739,18 @@ public partial class ScoreScreen : ContentPage, environmentModels.ScoreUI
 
     }
 
-    int redrawTimerId = 0;
+    int redrawGeneration;
 
+    /// <summary>
+    /// The timer fires every 1/60 s, about 16.7 ms, while the page is shown: OnAppearing starts it
+    /// and OnDisappearing stops it. Device.StartTimer runs its callback on the main thread.
+    /// </summary>
     private void startRedrawTimer()
     {
-        int timerId = ++redrawTimerId;
+        int generation = ++redrawGeneration;
         Xamarin.Forms.Device.StartTimer(TimeSpan.FromSeconds(1f / 60f), () =>
         {
-            if (timerId != redrawTimerId)
+            if (generation != redrawGeneration)
             {
                 return false;
             }

@@ -74,7 +74,7 @@ namespace WelteRix.Tests
         public void PlaySoundsTheScoreAndTheScreenReturnsToStoppedAtItsEnd()
         {
             openFromFolder("two-parts.musicxml", testScore);
-            // The loop dialog left with its start field cleared keeps the start that it had.
+            // The loop dialog closes with its start field cleared, and the score plays.
             Phone.Tap("playButtonOptions");
             Phone.Tap("btnLoop");
             Phone.Type("1", "");
