@@ -214,9 +214,8 @@ namespace WelteRix.viewers {
                 object[] itemsObj = currentMeasure.Items;
                 List<object> itemsArray = new List<object>(itemsObj);
 
-                // The duration of the chosen time signature is what decides whether an existing
-                // one counts as "the same". Two signatures with equal duration are treated as
-                // equal.
+                // An existing time signature counts as "the same" when its beats, beat type and
+                // symbol are those of the chosen one; 6/8 is not 3/4, nor C plain 4/4.
                 time actualTime = getTime(timeSelected);
                 int actualTimeDuration = 0;
                 if (actualTime != null) {
@@ -232,8 +231,7 @@ namespace WelteRix.viewers {
                         attributes attrib = (attributes)itemsArray[j];
                         if (attrib.time != null) {
                             foreach (time timeAux in attrib.time) {     //verify is same time for each staff
-                                int timeDuration = (int)dataReader.getTimeDuration(timeAux);
-                                if (timeDuration == actualTimeDuration) {
+                                if (dataReader.isSameTime(timeAux, actualTime) && timeAux.symbolSpecified == actualTime.symbolSpecified && timeAux.symbol == actualTime.symbol) {
                                     sameTime = true;
                                 }
                             }

@@ -35,14 +35,17 @@ namespace WelteRix.xamarinFormsDrawingSkia
 
         /// <summary>
         /// Returns null on success or the exception message on failure. saveFile reports a failed
-        /// write as false rather than throwing, so that case also returns null.
+        /// write as false rather than throwing, so that case returns a message of its own.
         /// </summary>
         public async Task<string> saveFileOnLibraryDirectory(string fileName, byte[] fileData)
         {
             try
             {
                 createPathIfNoExist(getLibraryPath());
-                await saveFile(getLibraryPath(), fileName, fileData);
+                if (!await saveFile(getLibraryPath(), fileName, fileData))
+                {
+                    return "Could not write " + fileName;
+                }
             }
             catch (Exception e)
             {
@@ -56,7 +59,10 @@ namespace WelteRix.xamarinFormsDrawingSkia
             try
             {
                 createPathIfNoExist(getSoundfontsPath());
-                await saveFile(getSoundfontsPath(), fileName, fileData);
+                if (!await saveFile(getSoundfontsPath(), fileName, fileData))
+                {
+                    return "Could not write " + fileName;
+                }
             }
             catch (Exception e)
             {
@@ -73,7 +79,10 @@ namespace WelteRix.xamarinFormsDrawingSkia
         {
             try {
                 createPathIfNoExist(getWorkspacePath());
-                await saveFile(getWorkspacePath(), fileName, fileData);
+                if (!await saveFile(getWorkspacePath(), fileName, fileData))
+                {
+                    return "Could not write " + fileName;
+                }
                 string path = getWorkspacePath() + Java.IO.File.Separator + fileName;
                 return path;
             } catch (Exception e) {

@@ -343,9 +343,9 @@ namespace WelteRix.xamarinFormsModals
             FileItem item = (FileItem)e.SelectedItem;
             if (item != null)
             {
-                filePath = item.FullName;
                 if (isFolder(item))
                 {
+                    filePath = item.FullName;
                     // Folders are told apart from files only by their icon name, so icon constants
                     // must stay distinct.
                     if (item.Picture.Equals(BACK_IMAGE))

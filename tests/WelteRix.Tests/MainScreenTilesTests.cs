@@ -77,6 +77,8 @@ namespace WelteRix.Tests
                 Phone.Tap("imageShare");
                 Phone.Type("Minuet", "kept");
                 Phone.Tap("Save");
+                // A tap on a file that is there keeps the folder that the picker shows.
+                Phone.Select("ListView", 0);
                 Phone.Tap("Save");
                 Phone.Answer("OK");
             });

@@ -144,6 +144,14 @@ namespace WelteRix.Tests
             viewer.setToolIndex(ScoreEditor.TIME_INDEX);
             editor.setTimeSelected(0);
             touch(viewer, score.part[0].measure[1], (float)score.part[0].measure[1].Items.OfType<note>().First().defaultx + 6, 20);
+            // Time 6 is 6/8, as long as the 3/4 that the first measure holds.
+            editor.setTimeSelected(6);
+            touch(viewer, score.part[0].measure[0], (float)score.part[0].measure[0].Items.OfType<note>().First().defaultx + 6, 20);
+            foreach (scorepartwisePart part in score.part)
+            {
+                time time = part.measure[0].Items.OfType<attributes>().Single(a => a.time != null).time[0];
+                Assert.Equal("6/8", time.beats[0] + "/" + time.beatType[0]);
+            }
 
             attributes[] voice = score.part[0].measure[1].Items.OfType<attributes>().ToArray();
             attributes[] bass = score.part[1].measure[1].Items.OfType<attributes>().ToArray();
