@@ -79,8 +79,7 @@ namespace WelteRix.xamarinFormsDrawingSkia
         {
             try {
                 createPathIfNoExist(getWorkspacePath());
-                if (!await saveFile(getWorkspacePath(), fileName, fileData))
-                {
+                if (!await saveFile(getWorkspacePath(), fileName, fileData)) {
                     return "Could not write " + fileName;
                 }
                 string path = getWorkspacePath() + Java.IO.File.Separator + fileName;
